@@ -1,0 +1,7 @@
+namespace EvroVio.UI
+{
+	/// <summary>
+	/// Handler signature for form factory change notifications.
+	/// </summary>
+	public delegate void FormFactoryChangedEventHandler(object sender, FormFactoryChangedEventArgs e);
+}

@@ -1,0 +1,123 @@
+using System.Collections.Generic;
+using System.Windows.Forms;
+
+namespace EvroVio.UI
+{
+    public sealed class MessageFilter : IMessageFilter
+    {
+        static private MessageFilter _MessageFilterHandler = null;
+        static private List<MessageFilter> _MessageFilters = null;
+
+        static private MessageFilter MessageFilterHandler
+        {
+            get
+            {
+                if (_MessageFilterHandler == null)
+                {
+                    _MessageFilterHandler = new MessageFilter(true);
+                    _MessageFilters = new List<MessageFilter>();
+
+                    Application.AddMessageFilter(_MessageFilterHandler);
+                }
+
+                return _MessageFilterHandler;
+            }
+        }
+
+        private int[] _Messages = null;
+        private IMessageFilterTarget _Target = null;
+        private bool _Active = false;
+        private bool _Handler = false;
+
+        private bool ContainsInt(int[] array, int value)
+        {
+            int i = array.Length;
+
+            for (int j = 0; j < i; j++)
+            {
+                if (array[j] == value)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public bool Active
+        {
+            get { return _Active; }
+            set { _Active = value; }
+        }
+
+        private MessageFilter()
+            : this(null, null, false, false)
+        {
+        }
+
+        private MessageFilter(bool bHandler)
+            : this(null, null, false, bHandler)
+        {
+        }
+
+        public MessageFilter(int message, IMessageFilterTarget target)
+            : this(new int[] { message }, target)
+        {
+        }
+
+        public MessageFilter(int[] messages, IMessageFilterTarget target)
+            : this(messages, target, false, false)
+        {
+        }
+
+        public MessageFilter(int[] messages, IMessageFilterTarget target, bool bActive)
+            : this(messages, target, bActive, false)
+        {
+        }
+
+        private MessageFilter(int[] messages, IMessageFilterTarget target, bool bActive, bool bHandler)
+        {
+            _Messages = messages;
+            _Target = target;
+            _Active = bActive;
+            _Handler = bHandler;
+
+            if ((!_Handler) && (MessageFilterHandler != null))
+            {
+                _MessageFilters.Add(this);                
+            }
+        }
+
+        ~MessageFilter()
+        {
+            if (!_Handler)
+            {
+                _MessageFilters.Remove(this);
+            }
+            else
+            {
+                Application.RemoveMessageFilter(this);
+            }
+        }
+
+        public bool PreFilterMessage(ref Message m)
+        {
+            if (!_Handler)
+            {
+                if ((_Active) && ContainsInt(_Messages, m.Msg) && (_Target != null))
+                {
+                    _Target.PreFilterMessage(ref m);
+                }
+            }
+            else
+            {
+                foreach (MessageFilter mf in _MessageFilters)
+                {
+                    mf.PreFilterMessage(ref m);
+                }
+            }
+
+            return false;
+        }
+    }
+}
