@@ -19,6 +19,4 @@ namespace EvroVio.UI
         /// </summary>
         Default = Themed
     }
-
-    public delegate void RenderStyleChangedEventHandler(object sender, RenderStyleChangedEventArgs e);
 }

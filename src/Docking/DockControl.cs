@@ -1222,7 +1222,7 @@ namespace EvroVio.UI.Docking
             base.WndProc(ref m);
 
             // WM_MOUSE_ACTIVATE
-            if (m.Msg == Interops.WindowsMessages.WM_MOUSEACTIVATE)
+            if (m.Msg == Win32.User32.WM_MOUSEACTIVATE)
                 DockManager.ActiveControl = this;
         }
 

@@ -21,7 +21,7 @@ namespace EvroVio.UI.Docking
         /// <summary>
         /// Provided so that static resource data could be placed inside it.
         /// </summary>
-        public TabDocumentView TabView { get { return _TabView; } }
+        public TabContainerView TabView { get { return _TabView; } }
 
         /// <summary>
         /// Creation.
@@ -159,7 +159,7 @@ namespace EvroVio.UI.Docking
         }
 
         //spereated as a subclass to allow singular controls such as floating view to be implemented as subclasses
-        protected class DockTabView : TabDocumentView, ICompactContent
+        protected class DockTabView : TabContainerView, ICompactContent
         {
             static DockTabView()
             {

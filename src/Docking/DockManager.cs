@@ -438,7 +438,7 @@ namespace EvroVio.UI.Docking
 			// The filter watches WM_MOUSEMOVE and message 0x21 and is given this manager as its
 			// target; only WM_MOUSEMOVE is acted on in PreFilterMessage, which always returns
 			// false so every message still reaches its window.
-			_MouseFilter = new MessageFilter(new int[] { WM.WM_MOUSEMOVE, 0x21 }, this, true);
+			_MouseFilter = new MessageFilter(new int[] { User32.WM_MOUSEMOVE, 0x21 }, this, true);
 
             if (_LinkedForm != null)
 			{
@@ -529,8 +529,8 @@ namespace EvroVio.UI.Docking
 								frm.Visible = true;
 								// Brings the new float window to the top of the Z-order without
 								// activating, moving or resizing it.
-								User32.SetWindowPos(frm.Handle, IntPtr.Zero, 0, 0, 0, 0, WM.SWP_NOACTIVATE | WM.SWP_NOMOVE |
-													WM.SWP_NOSIZE);
+								User32.SetWindowPos(frm.Handle, IntPtr.Zero, 0, 0, 0, 0, User32.SWP_NOACTIVATE | User32.SWP_NOMOVE |
+													User32.SWP_NOSIZE);
 							}
 						}
 						break;
@@ -555,7 +555,7 @@ namespace EvroVio.UI.Docking
 									_CompactContainers.Remove(c);
 									// This runs even when the saved container is null, so a backup
 									// with no container throws here.
-									cdb_tr.Container.PerformLayout();
+									cdb_tr.Container.PerformLayout(null, null);
 								}
 								else
 								{
@@ -1053,7 +1053,7 @@ namespace EvroVio.UI.Docking
 		/// <returns>true if the event is to be filtered, otherwise false to allow the framework to process the event.</returns>
 		bool IMessageFilter.PreFilterMessage(ref Message m)
 		{
-			if (m.Msg == WM.WM_MOUSEMOVE)
+			if (m.Msg == User32.WM_MOUSEMOVE)
 			{
 				Control ctl = null;
 				IDockControl dockCtl = null;

@@ -970,9 +970,9 @@ namespace EvroVio.UI.Docking
         protected virtual Brush GetHeadingBrush(Rectangle rect, RenderStyle style, WindowStatus status)
         {
             ColorTable colorTable = ColorTable;
-            // If either caption colour is missing, the result is a shared system brush. The
-            // caller's using block therefore disposes a brush it did not create.
-            Brush b = SystemBrushes.GrayText;
+            // If either caption colour is missing, the result is a new brush of the system's grey
+            // text colour, which the caller's using block may dispose.
+            Brush b = null;
 
             Color start = Color.Empty, end = Color.Empty;
             switch (status)
@@ -1019,7 +1019,7 @@ namespace EvroVio.UI.Docking
                 ((LinearGradientBrush)b).Blend = be;
             }
 
-            return b;
+            return b ?? new SolidBrush(SystemColors.GrayText);
         }
 
         protected virtual Pen GetBorderPen(RenderStyle style, WindowStatus status)

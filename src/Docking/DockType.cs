@@ -11,6 +11,10 @@ namespace EvroVio.UI.Docking
 		Dockable,
 		TabbedDocument,
 		AutoHide,
-		Hide
+		Hide,
+		/// <summary>
+		/// No dock type given yet; a container makes such a control Dockable when it is added.
+		/// </summary>
+		None
 	}
 }

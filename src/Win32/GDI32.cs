@@ -7,6 +7,11 @@ using EvroVio.UI.Win32;
 namespace EvroVio.UI.Win32 {
 	class Gdi32 {
 		/// <summary>
+		/// The BitBlt raster operation that copies the source as it is.
+		/// </summary>
+		public const int SRCCOPY = 0x00CC0020;
+
+		/// <summary>
 		/// dwRop is the raster operation code that decides how source and destination pixels are
 		/// combined. A false result means the copy failed.
 		/// </summary>

@@ -65,7 +65,7 @@ namespace EvroVio.UI.Win32
 
                 c.Update();
 
-                Gdi32.BitBlt(new HandleRef(g, dstDC), 0, 0, rect.Width, rect.Height, new HandleRef(source, srcDC), rect.X, rect.Y, TernaryRasterOperations.SRCCOPY);
+                Gdi32.BitBlt(new HandleRef(g, dstDC), 0, 0, rect.Width, rect.Height, new HandleRef(source, srcDC), rect.X, rect.Y, Gdi32.SRCCOPY);
 
                 form.TopMost = false;
 
@@ -80,12 +80,12 @@ namespace EvroVio.UI.Win32
 
         static public void SuppressDrawing(Control c)
         {
-            User32.SendMessage(c.Handle, (uint)WindowsMessageCodes.WM_SETREDRAW, new IntPtr(0), IntPtr.Zero);
+            User32.SendMessage(c.Handle, (uint)User32.WM_SETREDRAW, new IntPtr(0), IntPtr.Zero);
         }
 
         static public void ResumeDrawing(Control c)
         {
-            User32.SendMessage(c.Handle, (uint)WindowsMessageCodes.WM_SETREDRAW, new IntPtr(1), IntPtr.Zero);
+            User32.SendMessage(c.Handle, (uint)User32.WM_SETREDRAW, new IntPtr(1), IntPtr.Zero);
             c.Refresh();
             c.Invalidate();
         }

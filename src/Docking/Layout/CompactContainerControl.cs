@@ -29,7 +29,7 @@ namespace EvroVio.UI.Docking.Layout
             _SplitContainer = null;
             // The key filter is only switched on while a divider drag is in progress. SplitStart
             // activates it and SplitEnd deactivates it.
-            _KeyMsgFilter = new MessageFilter(Messages.WM_KEYDOWN, this);
+            _KeyMsgFilter = new MessageFilter(User32.WM_KEYDOWN, this);
 
             _CompactContainer.ContentChanged += this._CompactContainer_ContentChanged;
             _CompactContainer.MarginChanged += this._CompactContainer_MarginChanged;
@@ -1161,7 +1161,7 @@ namespace EvroVio.UI.Docking.Layout
             {
                 // The form reports itself transparent to hit testing, so mouse input passes to the
                 // window underneath and the drag keeps receiving moves.
-                if (m.Msg == Messages.WM_NCHITTEST)
+                if (m.Msg == User32.WM_NCHITTEST)
                 {
                     m.Result = (IntPtr)(-1);
                     return;

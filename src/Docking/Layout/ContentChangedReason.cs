@@ -48,6 +48,11 @@ namespace EvroVio.UI.Docking.Layout
         /// <summary>
         /// Nội dung bị xóa
         /// </summary>
-        ContentRemoved
+        ContentRemoved,
+
+        /// <summary>
+        /// The layout of the container changed without content being added or removed
+        /// </summary>
+        LayoutChanged
     }
 }

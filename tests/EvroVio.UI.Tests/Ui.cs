@@ -1,0 +1,91 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.CompilerServices;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace EvroVio.UI.Tests
+{
+    /// <summary>
+    /// Test helpers: the licence box is closed as a user would (the Enter key, sent with xdotool
+    /// to the box's window), and forms are shown and their messages pumped.
+    /// </summary>
+    static class Ui
+    {
+        public const string LicenseBoxTitle = "EvroVio: Invalid License";
+        static int _LicenseBoxesClosed;
+        static Thread _Closer;
+
+        public static int LicenseBoxesClosed { get { return _LicenseBoxesClosed; } }
+
+        /// <summary>Starts the box closer, then lets UserInterfaceManager check its licence.</summary>
+        public static void Start()
+        {
+            if (_Closer != null)
+                return;
+            _Closer = new Thread(CloseLicenseBoxes) { IsBackground = true };
+            _Closer.Start();
+            RuntimeHelpers.RunClassConstructor(typeof(UserInterfaceManager).TypeHandle);
+        }
+
+        static void CloseLicenseBoxes()
+        {
+            string lastBox = null;
+            while (true)
+            {
+                string window = Xdotool("search --onlyvisible --name \"" + LicenseBoxTitle + "\"").Trim();
+                if (window.Length > 0)
+                {
+                    window = window.Split('\n')[0];
+                    if (window != lastBox)
+                    {
+                        lastBox = window;
+                        Interlocked.Increment(ref _LicenseBoxesClosed);
+                    }
+                    Thread.Sleep(300);
+                    Xdotool("key --window " + window + " Return");
+                }
+                Thread.Sleep(100);
+            }
+        }
+
+        public static string Xdotool(string arguments)
+        {
+            ProcessStartInfo info = new ProcessStartInfo("xdotool", arguments);
+            info.UseShellExecute = false;
+            info.RedirectStandardOutput = true;
+            info.RedirectStandardError = true;
+            using (Process process = Process.Start(info))
+            {
+                string output = process.StandardOutput.ReadToEnd();
+                process.WaitForExit();
+                return output;
+            }
+        }
+
+        /// <summary>Shows the form at the top left of the screen and pumps its messages.</summary>
+        public static T Show<T>(T form) where T : Form
+        {
+            Start();
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = new System.Drawing.Point(0, 0);
+            form.Show();
+            Pump();
+            return form;
+        }
+
+        public static System.Drawing.Rectangle ScreenBounds(Control control)
+        {
+            return control.RectangleToScreen(control.ClientRectangle);
+        }
+
+        public static void Pump()
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+        }
+    }
+}
