@@ -152,6 +152,7 @@ namespace EvroVio.UI.Docking {
 
             _DockManager = null;
             _Render = null;
+            SplitterSize = DockManager.DefaultSplitterSize;
 
             _MouseDownTab = null;
             _DragRect = Rectangle.Empty;
@@ -917,11 +918,12 @@ namespace EvroVio.UI.Docking {
                 Rectangle bottomRect = new Rectangle(0, windowHeight - bottom, windowWidth, bottom);
                 Rectangle rightRect = new Rectangle(windowWidth - right, 0, right, windowHeight);
                 IntPtr dc = User32.GetWindowDC(Handle);
+                Graphics dcGraphics = Graphics.FromHdc(dc);
                 BufferedGraphicsContext bufferedGraphicsContext = BufferedGraphicsManager.Current;
 
                 if (top > 0) {
                     // Real rects (bounds) in real scale
-                    BufferedGraphics bufferedGraphics = bufferedGraphicsContext.Allocate(dc, topRect);
+                    BufferedGraphics bufferedGraphics = bufferedGraphicsContext.Allocate(dcGraphics, topRect);
                     Graphics g = bufferedGraphics.Graphics;
                     GraphicsState state = g.Save();
 
@@ -953,7 +955,7 @@ namespace EvroVio.UI.Docking {
 
                 if (left > 0) {
                     // Real rects (bounds) in real scale
-                    BufferedGraphics bufferedGraphics = bufferedGraphicsContext.Allocate(dc, leftRect);
+                    BufferedGraphics bufferedGraphics = bufferedGraphicsContext.Allocate(dcGraphics, leftRect);
                     Graphics g = bufferedGraphics.Graphics;
                     GraphicsState state = g.Save();
 
@@ -992,7 +994,7 @@ namespace EvroVio.UI.Docking {
 
                 if (bottom > 0) {
                     // Real rects (bounds) in real scale
-                    BufferedGraphics bufferedGraphics = bufferedGraphicsContext.Allocate(dc, bottomRect);
+                    BufferedGraphics bufferedGraphics = bufferedGraphicsContext.Allocate(dcGraphics, bottomRect);
                     Graphics g = bufferedGraphics.Graphics;
                     GraphicsState state = g.Save();
 
@@ -1031,7 +1033,7 @@ namespace EvroVio.UI.Docking {
 
                 if (right > 0) {
                     // Real rects (bounds) in real scale
-                    BufferedGraphics bufferedGraphics = bufferedGraphicsContext.Allocate(dc, rightRect);
+                    BufferedGraphics bufferedGraphics = bufferedGraphicsContext.Allocate(dcGraphics, rightRect);
                     Graphics g = bufferedGraphics.Graphics;
                     GraphicsState state = g.Save();
 
@@ -1065,6 +1067,7 @@ namespace EvroVio.UI.Docking {
                     bufferedGraphics.Dispose();
                 }
 
+                dcGraphics.Dispose();
                 User32.ReleaseDC(Handle, dc);
             }
         }
@@ -1218,13 +1221,8 @@ namespace EvroVio.UI.Docking {
                         form.ClientSize = placeholder.Size;
                         form.MaximumSize = ClientRectangle.Size;
 
-                        // The screen point is converted to the owner's client coordinates and then
-                        // taken relative to the working area, because that is what DesktopLocation
-                        // expects.
-                        if (form.Owner != null) {
-                            location = form.Owner.PointToClient(location);
-                        }
-
+                        // The screen point is taken relative to the working area, because that is
+                        // what DesktopLocation expects.
                         currentScreen = Screen.FromPoint(location);
                         Point workingArea = currentScreen.WorkingArea.Location;
                         form.DesktopLocation = new Point(location.X - workingArea.X, location.Y - workingArea.Y);

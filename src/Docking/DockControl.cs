@@ -882,20 +882,24 @@ namespace EvroVio.UI.Docking
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (DockManager.ActiveControl == this)
-                DockManager.ActiveControl = null;
-
-            if (DockManager.HoveredControl == this)
-                DockManager.HoveredControl = null;
-
-            try
+            // The manager is cleaned up only on an explicit dispose, never from the finalizer.
+            if (disposing)
             {
-                DockManager.DockTypeMenu.ItemClicked -= new ToolStripItemClickedEventHandler(menu_ItemClicked);
-                DockManager.DockTypeMenu.Closed -= new ToolStripDropDownClosedEventHandler(menu_Closed);
-            }
-            catch { }
+                if (DockManager.ActiveControl == this)
+                    DockManager.ActiveControl = null;
 
-            DockManager.Controls.Remove(this);
+                if (DockManager.HoveredControl == this)
+                    DockManager.HoveredControl = null;
+
+                try
+                {
+                    DockManager.DockTypeMenu.ItemClicked -= new ToolStripItemClickedEventHandler(menu_ItemClicked);
+                    DockManager.DockTypeMenu.Closed -= new ToolStripDropDownClosedEventHandler(menu_Closed);
+                }
+                catch { }
+
+                DockManager.Controls.Remove(this);
+            }
 
             base.Dispose(disposing);
         }

@@ -135,6 +135,7 @@ namespace EvroVio.UI.Docking {
 						// setter writes back to SelectedTab finds the value unchanged and returns
 						// at once.
 						_SelectedTab = value;
+						_LastContent = oldContent;
 
 						// update both tab's pages TO AVOID recursion
 

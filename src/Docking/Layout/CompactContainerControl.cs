@@ -43,6 +43,7 @@ namespace EvroVio.UI.Docking.Layout
         void _CompactContainer_MarginChanged(object sender, EventArgs e)
         {
             Invalidate();
+            OnContainerMarginChanged(e);
         }
 
         #endregion
@@ -336,7 +337,7 @@ namespace EvroVio.UI.Docking.Layout
 
             // The tree is only re-fitted when this control's own bounds change. Other layout
             // reasons pass straight to the base.
-            if (affectedControl == this)
+            if (e.AffectedComponent == this)
             {
                 if (affectedProperty == "Bounds")
                     this.AdjustContainerSize();
