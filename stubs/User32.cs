@@ -80,11 +80,18 @@ namespace EvroVio.UI.Win32 {
 				control.Location = new Point(x, y);
 			if ((uFlags & SWP_NOSIZE) == 0)
 				control.Size = new Size(cx, cy);
-			if ((uFlags & SWP_FRAMECHANGED) != 0)
+			if ((uFlags & SWP_FRAMECHANGED) != 0) {
+				// As WM_SIZE does on Windows, a new client size lays the control out again.
+				Size clientSize = control.ClientSize;
 				CallXplatUI("RequestNCRecalc", hWnd);
+				if (control.ClientSize != clientSize) {
+					control.PerformLayout(control, "Bounds");
+					control.Invalidate();
+				}
+			}
 			if ((uFlags & SWP_NOZORDER) == 0 && hWndInsertAfter == new IntPtr(HWND_TOP))
 				CallXplatUI("SetZOrder", hWnd, IntPtr.Zero, false, false);
-			if ((uFlags & SWP_NOACTIVATE) == 0 && control is Form)
+			if ((uFlags & SWP_NOACTIVATE) == 0 && control is Form && control.Visible)
 				((Form)control).Activate();
 			return true;
 		}

@@ -701,6 +701,14 @@ namespace EvroVio.UI.Docking {
                     m.Result = new IntPtr(1);
                     break;
 
+                // Where moves over the bar strips still arrive as non-client moves (Mono does
+                // not turn them into client moves), they go to OnMouseMove in client coordinates.
+                case User32.WM_NCMOUSEMOVE:
+                    base.WndProc(ref m);
+                    Point ncPoint = PointToClient(Control.MousePosition);
+                    OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, ncPoint.X, ncPoint.Y, 0));
+                    break;
+
                 default:
                     base.WndProc(ref m);
                     break;

@@ -108,13 +108,6 @@ namespace EvroVio.UI.Docking
 			get
 			{
 				CreateParams cp = base.CreateParams;
-				// Auto-hide forms are created as child windows so they sit inside the parent's
-				// client area instead of floating on top of it.
-				if (_DockType == DockType.AutoHide)
-				{
-					// WS_CHILD
-					cp.Style |= 0x40000000;
-				}
 				return cp;
 			}
 		}
@@ -444,6 +437,7 @@ namespace EvroVio.UI.Docking
 			// Remembers the drawn status so UpdateStatus can tell when a redraw is needed.
 			_Status = status;
 			g.Dispose();
+			User32.ReleaseDC(Handle, hDC);
 		}
 	}
 }
