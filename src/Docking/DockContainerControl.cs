@@ -187,6 +187,15 @@ namespace EvroVio.UI.Docking {
             _HideTimer.Tick += new EventHandler(_HideTimer_Tick);
         }
 
+        protected override void Dispose(bool disposing) {
+            // The timers would otherwise go on ticking on a disposed container.
+            if (disposing) {
+                _HoverTimer.Dispose();
+                _HideTimer.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
         protected override ControlCollection CreateControlsInstance() {
             return new DockControlCollection(this);
         }

@@ -1097,7 +1097,7 @@ namespace EvroVio.UI.Docking
 					var area = _HoveredContainer.ClientRectangle;
 					// Hover is cleared only when the mouse leaves and capture allows it, so a
 					// control keeping mouse capture stays hovered.
-					if (!area.Contains(_HoveredContainer.PointToClient(Control.MousePosition)) && IsValidCapture(_HoveredContainer))
+					if (_HoveredContainer.IsDisposed || !area.Contains(_HoveredContainer.PointToClient(Control.MousePosition)) && IsValidCapture(_HoveredContainer))
 						SetHoveredContainer(null);
 				}
 
@@ -1115,7 +1115,7 @@ namespace EvroVio.UI.Docking
 				{
 					// Check for clear
 					var area = _HoveredControl.Instance.ClientRectangle;
-					if (!area.Contains(_HoveredControl.Instance.PointToClient(Control.MousePosition)) && IsValidCapture(_HoveredControl.Instance))
+					if (_HoveredControl.Instance.IsDisposed || !area.Contains(_HoveredControl.Instance.PointToClient(Control.MousePosition)) && IsValidCapture(_HoveredControl.Instance))
 						SetHoveredControl(null);
 				}
 			}

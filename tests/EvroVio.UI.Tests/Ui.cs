@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
+using EvroVio.UI.Docking;
 
 namespace EvroVio.UI.Tests
 {
@@ -79,13 +80,37 @@ namespace EvroVio.UI.Tests
             return control.RectangleToScreen(control.ClientRectangle);
         }
 
-        public static void Pump()
+        /// <summary>Runs the message loop (message filters included) for a while.</summary>
+        public static void Pump(int milliseconds = 150)
         {
-            for (int i = 0; i < 10; i++)
+            ApplicationContext context = new ApplicationContext();
+            using (System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = milliseconds })
             {
-                Application.DoEvents();
-                Thread.Sleep(10);
+                timer.Tick += (sender, e) => { timer.Stop(); context.ExitThread(); };
+                timer.Start();
+                Application.Run(context);
             }
+        }
+
+        /// <summary>A form holding a main docking container, shown at the top left.</summary>
+        public static Form ShowContainer(out DockMainContainerControl main, int width = 600, int height = 400)
+        {
+            Form form = new Form { ClientSize = new System.Drawing.Size(width, height) };
+            main = new DockMainContainerControl { Dock = DockStyle.Fill };
+            form.Controls.Add(main);
+            return Show(form);
+        }
+
+        public static DockControl Pane(string caption)
+        {
+            return new DockControl { Caption = caption, TabTitle = caption };
+        }
+
+        /// <summary>Moves the real mouse (xdotool) to a screen point, then pumps.</summary>
+        public static void Mouse(string action, System.Drawing.Point screen)
+        {
+            Xdotool("mousemove " + screen.X + " " + screen.Y + (action.Length > 0 ? " " + action + " 1" : ""));
+            Pump();
         }
     }
 }
