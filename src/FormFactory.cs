@@ -73,6 +73,9 @@ namespace EvroVio.UI
                 else
                 {
                     _Forms.RemoveAt(i);
+                    // The kept indexes past the removed form move down with it.
+                    for (int j = 0; j < _UsableForms.Count; j++)
+                        if (_UsableForms[j] > i) _UsableForms[j]--;
                     DeleteOldForm(form);
                 }
             }

@@ -111,7 +111,7 @@ namespace EvroVio.UI
             }
             else
             {
-                foreach (MessageFilter mf in _MessageFilters)
+                foreach (MessageFilter mf in _MessageFilters.ToArray())
                 {
                     mf.PreFilterMessage(ref m);
                 }

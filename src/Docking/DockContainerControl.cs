@@ -345,7 +345,7 @@ namespace EvroVio.UI.Docking {
 
             // Changing the control's bounds hides the slide-out panel, because its placement
             // depends on the client rectangle.
-            if ((affectedControl == this) && (affectedProperty == "Bounds")) {
+            if ((e.AffectedComponent == this) && (affectedProperty == "Bounds")) {
                 HideAutoHideTab();
             }
         }

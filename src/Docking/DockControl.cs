@@ -752,7 +752,7 @@ namespace EvroVio.UI.Docking
                 }
                 else
                 {
-                    if (DockType == DockType.Dockable)
+                    if (DockType == DockType.Dockable || DockType == DockType.TabbedDocument)
                         DockType = DockType.Hide;
                 }
             }

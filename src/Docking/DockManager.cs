@@ -537,6 +537,12 @@ namespace EvroVio.UI.Docking
 					case DockType.Dockable:
 						switch (e.OldDockType)
 						{
+							case DockType.Hide:
+								// A pane hidden while Floating or Auto Hide lost its form or bar
+								// tab: it comes back as an auto-hidden pane does.
+								if (!_CompactContainers.ContainsKey(c) && c.Instance.Parent != null)
+									break;
+								goto case DockType.AutoHide;
 							case DockType.AutoHide:
 							case DockType.TabbedDocument:
 								var ctl1 = c as ITab;

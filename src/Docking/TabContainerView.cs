@@ -436,7 +436,7 @@ namespace EvroVio.UI.Docking
 
             //the bounds usually end up being affected, whe the control goes into auto-hide or gets docked somewhere, so
             //just check now and then
-            if (affectedControl == this && property == "Bounds") {
+            if ((e.AffectedComponent == this || e.AffectedComponent == null) && property == "Bounds") {
                 // Only this control's own Bounds changes redo scrolling and page placement; layout
                 // passes for children are ignored.
                 UpdateScrollStatus();

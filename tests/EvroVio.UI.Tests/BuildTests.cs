@@ -8,7 +8,7 @@ using Xunit;
 
 namespace EvroVio.UI.Tests
 {
-    public class BuildTests
+    public class BuildTests : UiTest
     {
         [Fact]
         public void ExampleLayoutPutsPanesAtTheirSides()

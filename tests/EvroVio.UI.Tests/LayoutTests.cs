@@ -7,7 +7,7 @@ using Xunit;
 
 namespace EvroVio.UI.Tests
 {
-    public class LayoutTests
+    public class LayoutTests : UiTest
     {
         /// <summary>A screen point in the gap on the right of the pane.</summary>
         static Point Gap(Control pane)

@@ -11,6 +11,15 @@ namespace EvroVio.UI.Tests
     /// Test helpers: the licence box is closed as a user would (the Enter key, sent with xdotool
     /// to the box's window), and forms are shown and their messages pumped.
     /// </summary>
+    /// <summary>A test that shows forms: the licence box closer runs before it starts.</summary>
+    public abstract class UiTest
+    {
+        protected UiTest()
+        {
+            Ui.Start();
+        }
+    }
+
     static class Ui
     {
         public const string LicenseBoxTitle = "EvroVio: Invalid License";
