@@ -1,4 +1,6 @@
+using System;
 using System.IO;
+using System.Reflection;
 using System.Xml;
 using System.Drawing;
 using System.Windows.Forms;
@@ -107,6 +109,17 @@ namespace EvroVio.UI
 		}
 
 		/// <summary>
+		/// Loads the file as a document and closes it again.
+		/// </summary>
+		protected static XmlDocument DocumentFromFile(string fileName)
+		{
+			using (Stream stream = File.Open(fileName, FileMode.Open, FileAccess.Read))
+			{
+				return Skin.DocumentFromReader(new XmlTextReader(stream));
+			}
+		}
+
+		/// <summary>
 		/// Every overload ends in the XmlDocument constructor: a file name becomes a read-only
 		/// stream, a stream becomes a StreamReader, then an XmlTextReader, then a loaded document.
 		/// </summary>
@@ -116,7 +129,7 @@ namespace EvroVio.UI
 		}
 
 		public Skin(string fileName)
-			: this(File.Open(fileName, FileMode.Open, FileAccess.Read))
+			: this(Skin.DocumentFromFile(fileName))
 		{
 		}
 		public Skin(Stream stream)
@@ -133,8 +146,34 @@ namespace EvroVio.UI
 			: this(Skin.DocumentFromReader(xreader))
 		{
 		}
+		/// <summary>
+		/// Reads a Skin root holding Color elements named by a SkinColors member, with a value
+		/// ColorConverter reads, and Font elements named by one of the font properties, with a
+		/// value FontConverter reads, e.g. &lt;Color Name="CaptionSelected" Value="Red" /&gt; and
+		/// &lt;Font Name="DefaultFont" Value="Arial, 9pt" /&gt;. A null document gives an empty skin;
+		/// an unknown colour or font name throws an ArgumentException.
+		/// </summary>
 		public Skin(XmlDocument xdoc)
 		{
+			if (xdoc == null)
+				return;
+
+			_ColorTable = new ColorTable();
+			ColorConverter colorConverter = new ColorConverter();
+			foreach (XmlElement element in xdoc.DocumentElement.SelectNodes("Color"))
+			{
+				SkinColors name = (SkinColors)Enum.Parse(typeof(SkinColors), element.GetAttribute("Name"));
+				_ColorTable[name] = (Color)colorConverter.ConvertFromInvariantString(element.GetAttribute("Value"));
+			}
+
+			FontConverter fontConverter = new FontConverter();
+			foreach (XmlElement element in xdoc.DocumentElement.SelectNodes("Font"))
+			{
+				PropertyInfo property = typeof(Skin).GetProperty(element.GetAttribute("Name"));
+				if (property == null || property.PropertyType != typeof(Font))
+					throw new ArgumentException("Unknown font: " + element.GetAttribute("Name"));
+				property.SetValue(this, fontConverter.ConvertFromInvariantString(element.GetAttribute("Value")), null);
+			}
 		}
 	}
 }

@@ -273,6 +273,8 @@ namespace EvroVio.UI
             // HotTrack is the only named colour in this table and the main visual difference
             // between the three preset tables.
             colorTable[SkinColors.HotTrack] = Color.CornflowerBlue;
+
+            FillPaintedColors(colorTable);
         }
 
         /// <summary>
@@ -336,6 +338,8 @@ namespace EvroVio.UI
             colorTable[SkinColors.InactiveCaption] = Color.FromArgb(127, 157, 185);
 
             colorTable[SkinColors.HotTrack] = Color.Silver;
+
+            FillPaintedColors(colorTable);
         }
 
         /// <summary>
@@ -399,6 +403,8 @@ namespace EvroVio.UI
             colorTable[SkinColors.InactiveCaption] = Color.FromArgb(127, 157, 185);
 
             colorTable[SkinColors.HotTrack] = Color.Olive;
+
+            FillPaintedColors(colorTable);
         }
 
         /// <summary>
@@ -463,6 +469,73 @@ namespace EvroVio.UI
             colorTable[SkinColors.ActiveCaption] = SystemColors.ActiveBorder;
             colorTable[SkinColors.InactiveCaption] = SystemColors.ActiveBorder;
             colorTable[SkinColors.HotTrack] = SystemColors.HotTrack;
+
+            FillPaintedColors(colorTable);
+        }
+        /// <summary>
+        /// Fills the colours that the painting code reads (headings, captions, tabs, borders) from
+        /// the colours the table already holds: its inactive caption gradient, background, caption
+        /// and hot-track colours. Caption texts are black or white, whichever reads on the heading.
+        /// </summary>
+        private static void FillPaintedColors(ColorTable colorTable)
+        {
+            Color gradientBegin = colorTable[SkinColors.InactiveCaptionGradientBegin];
+            Color gradientEnd = colorTable[SkinColors.InactiveCaptionGradientEnd];
+            Color background = colorTable[SkinColors.ActiveBackground];
+            Color caption = colorTable[SkinColors.ActiveCaption];
+            Color hotTrack = colorTable[SkinColors.HotTrack];
+            Color light = colorTable[SkinColors.ActiveCaptionGradientFirstColorBegin];
+            Color border = colorTable[SkinColors.ActiveCaptionButtonBorder];
+
+            colorTable[SkinColors.CaptionUnselected] = gradientBegin;
+            colorTable[SkinColors.CaptionUnselectedEnd] = gradientEnd;
+            colorTable[SkinColors.CaptionHoveredUnselected] = gradientBegin;
+            colorTable[SkinColors.CaptionHoveredUnselectedEnd] = hotTrack;
+            colorTable[SkinColors.CaptionSelected] = hotTrack;
+            colorTable[SkinColors.CaptionSelectedEnd] = caption;
+            colorTable[SkinColors.CaptionHoveredSelected] = hotTrack;
+            colorTable[SkinColors.CaptionHoveredSelectedEnd] = hotTrack;
+
+            colorTable[SkinColors.FloatingTabUnselected] = gradientEnd;
+            colorTable[SkinColors.FloatingTabHoveredUnselected] = hotTrack;
+            colorTable[SkinColors.FloatingTabSelected] = caption;
+            colorTable[SkinColors.FloatingTabHoveredSelected] = hotTrack;
+            colorTable[SkinColors.FloatingTabUnselectedText] = ReadableOn(gradientEnd);
+            colorTable[SkinColors.FloatingTabHoveredUnselectedText] = ReadableOn(hotTrack);
+            colorTable[SkinColors.FloatingTabSelectedText] = ReadableOn(caption);
+            colorTable[SkinColors.FloatingTabHoveredSelectedText] = ReadableOn(hotTrack);
+
+            foreach (SkinColors[] tab in new SkinColors[][] {
+                new SkinColors[] { SkinColors.TabSelected, SkinColors.TabHoveredSelected, SkinColors.TabUnselected, SkinColors.TabHoveredUnselected },
+                new SkinColors[] { SkinColors.AutoHideTabSelected, SkinColors.AutoHideTabHoveredSelected, SkinColors.AutoHideTabUnselected, SkinColors.AutoHideTabHoveredUnselected },
+                new SkinColors[] { SkinColors.DockTabSelected, SkinColors.DockTabHoveredSelected, SkinColors.DockTabUnselected, SkinColors.DockTabHoveredUnselected },
+                new SkinColors[] { SkinColors.DocumentTabSelected, SkinColors.DocumentTabHoveredSelected, SkinColors.DocumentTabUnselected, SkinColors.DocumentTabHoveredUnselected } })
+            {
+                colorTable[tab[0]] = light;
+                colorTable[tab[1]] = gradientBegin;
+                colorTable[tab[2]] = gradientEnd;
+                colorTable[tab[3]] = hotTrack;
+            }
+
+            colorTable[SkinColors.DockTabSelectedBorder] = caption;
+            colorTable[SkinColors.DockTabHoveredSelectedBorder] = hotTrack;
+            colorTable[SkinColors.DockTabUnselectedBorder] = border;
+            colorTable[SkinColors.DockTabHoveredUnselectedBorder] = hotTrack;
+            colorTable[SkinColors.DocumentTabSelectedBorder] = caption;
+            colorTable[SkinColors.DocumentTabHoveredSelectedBorder] = hotTrack;
+            colorTable[SkinColors.DocumentTabUnselectedBorder] = border;
+            colorTable[SkinColors.DocumentTabHoveredUnselectedBorder] = hotTrack;
+
+            colorTable[SkinColors.ControlBack] = background;
+            colorTable[SkinColors.DockingSelectAreaBackColor] = hotTrack;
+        }
+
+        /// <summary>
+        /// Black on a light colour, white on a dark one.
+        /// </summary>
+        private static Color ReadableOn(Color color)
+        {
+            return (color.GetBrightness() > 0.5f) ? Color.Black : Color.White;
         }
         #endregion
 
@@ -644,6 +717,12 @@ namespace EvroVio.UI
             {
                 // A custom table that was never assigned starts as a copy of the blue colours, not
                 // an empty table.
+                // A skin set on the manager gives the colours painted under Custom.
+                if ((_Skin != null) && (_Skin.ColorTable != null))
+                {
+                    return _Skin.ColorTable;
+                }
+
                 if (_CustomColorTable == null)
                 {
                     InitCustomColorTable(ref _CustomColorTable);
@@ -714,8 +793,7 @@ namespace EvroVio.UI
         {
             get
             {
-                // Nothing in this class reads the skin, so setting it does not raise
-                // RenderStyleChanged or affect any colour table.
+                // Under Custom the skin's colour table is the one painted with (CustomColorTable).
                 return _Skin;
             }
             set
@@ -723,6 +801,11 @@ namespace EvroVio.UI
                 if (_Skin != value)
                 {
                     _Skin = value;
+
+                    if (_RenderStyle == RenderStyle.Custom)
+                    {
+                        InitDefaultColorTable(ref _DefaultColorTable);
+                    }
                 }
             }
         }

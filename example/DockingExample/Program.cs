@@ -1,6 +1,8 @@
 using System;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using EvroVio.UI;
 using EvroVio.UI.Docking;
 
 namespace DockingExample
@@ -11,10 +13,21 @@ namespace DockingExample
     /// </summary>
     static class Program
     {
+        /// <summary>
+        /// The optional argument is a render style (None, Blue, Silver, Olive, Themed) or a skin
+        /// file, painted with RenderStyle.Custom.
+        /// </summary>
         [STAThread]
-        static void Main()
+        static void Main(string[] args)
         {
             Application.EnableVisualStyles();
+            if (args.Length > 0 && File.Exists(args[0]))
+            {
+                UserInterfaceManager.Active.Skin = new Skin(args[0]);
+                UserInterfaceManager.Active.RenderStyle = RenderStyle.Custom;
+            }
+            else if (args.Length > 0)
+                UserInterfaceManager.Active.RenderStyle = (RenderStyle)Enum.Parse(typeof(RenderStyle), args[0], true);
             Application.Run(new MainForm());
         }
     }

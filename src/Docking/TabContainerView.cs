@@ -920,11 +920,15 @@ namespace EvroVio.UI.Docking
                             container2 = g.BeginContainer();
                             {
                                 tabStatus = GetTabStatus(currentTab);
+                                // Own container for the mirrored background: ending it restores
+                                // transform and clip (Mono's ResetTransform after a mirror empties
+                                // the clip, and the title then draws nothing).
+                                GraphicsContainer background = g.BeginContainer();
                                 g.Transform = tabTransform;
 
                                 //make sure you match this up with the call in MeasureIconRectangle()
                                 render.DrawTabBackground(g, currentTab, i, d, rect, this._TabType, tabStatus);
-                                g.ResetTransform();
+                                g.EndContainer(background);
                                 render.DrawTabContent(g, currentTab, i, d, rect, this._TabType, tabStatus, font, format);
 
                                 // store the visible region for this tab so we can do approximate hit-testing later if need be
@@ -1605,8 +1609,11 @@ namespace EvroVio.UI.Docking
                     page.Location = rect.Location;
                     page.Size = rect.Size;
 
-                    if (page is Control)
+                    if (page is Control) {
+                        // Docked to fill, so no layout pass (Mono's anchoring among them) moves it.
+                        ((Control)page).Dock = DockStyle.Fill;
                         this.Controls.Add((Control)page);
+                    }
                 }
             }
         }
