@@ -177,7 +177,7 @@ namespace EvroVio.UI.Docking
 			protected override void OnMouseMove(MouseEventArgs e)
 			{
 				base.OnMouseMove(e);
-				OnDragOverSelector(new Point(e.X, e.Y));
+				OnDragOverSelector(PointToScreen(new Point(e.X, e.Y)));
 			}
 			protected override void OnDragOver(DragEventArgs e)
 			{

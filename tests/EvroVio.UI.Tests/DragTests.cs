@@ -1,0 +1,98 @@
+using System.Drawing;
+using System.Windows.Forms;
+using EvroVio.UI.Docking;
+using EvroVio.UI.Docking.Layout;
+using Xunit;
+
+namespace EvroVio.UI.Tests
+{
+    public class DragTests : UiTest
+    {
+        /// <summary>Presses on the pane's heading and drags past the drag size to the point.</summary>
+        static void Drag(DockControl pane, Point to)
+        {
+            Point heading = pane.PointToScreen(new Point(20, 8));
+            Ui.Mouse("mousedown", heading);
+            Ui.Mouse("", new Point(heading.X + 15, heading.Y + 15));
+            Ui.Mouse("", to);
+            Ui.Mouse("", new Point(to.X + 1, to.Y));
+        }
+
+        static Point Center(Control control)
+        {
+            Rectangle r = Ui.ScreenBounds(control);
+            return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+        }
+
+        [Fact]
+        public void DropOnASideGuideDocksThePaneAtThatSide()
+        {
+            DockMainContainerControl main;
+            using (Form form = Ui.ShowContainer(out main, 700, 500))
+            {
+                DockControl moved = Ui.Pane("Moved"), target = Ui.Pane("Target");
+                main.PutLeft(moved);
+                main.PutRight(target);
+                Ui.Pump();
+                CompactPosition expected = target.DockPosition.ToLeft();
+
+                Point center = Center(target);
+                Drag(moved, new Point(center.X - 30, center.Y));
+                Ui.Mouse("mouseup", new Point(center.X - 29, center.Y));
+
+                Rectangle m = Ui.ScreenBounds(moved), t = Ui.ScreenBounds(target);
+                Assert.True(m.Right <= t.Left && m.Left >= Ui.ScreenBounds(main.TabView).Right, m + " " + t);
+                Assert.Equal(expected, moved.DockPosition);
+                Assert.False(DockManager.Active.FormFactory.ContainsForm(moved.FindForm()));
+            }
+        }
+
+        [Fact]
+        public void EscapeCancelsTheDragAndHidesTheGuides()
+        {
+            DockMainContainerControl main;
+            using (Form form = Ui.ShowContainer(out main, 700, 500))
+            {
+                DockControl moved = Ui.Pane("Moved"), target = Ui.Pane("Target");
+                main.PutLeft(moved);
+                main.PutRight(target);
+                Ui.Pump();
+                CompactPosition before = moved.DockPosition;
+                int forms = Application.OpenForms.Count;
+
+                Point center = Center(target);
+                Drag(moved, new Point(center.X - 30, center.Y));
+                Assert.True(Application.OpenForms.Count > forms);
+                Ui.Xdotool("key Escape");
+                Ui.Pump();
+                Ui.Mouse("mouseup", new Point(center.X - 29, center.Y));
+
+                Assert.Equal(before, moved.DockPosition);
+                foreach (Form open in Application.OpenForms)
+                    Assert.True(open == form || !open.Visible, open.GetType().Name + " still shown");
+            }
+        }
+
+        [Fact]
+        public void DropOnAFarGuideDocksThePaneAtTheContainerEdge()
+        {
+            DockMainContainerControl main;
+            using (Form form = Ui.ShowContainer(out main, 700, 500))
+            {
+                DockControl moved = Ui.Pane("Moved"), other = Ui.Pane("Other");
+                main.PutLeft(other);
+                main.PutRight(moved);
+                Ui.Pump();
+
+                Rectangle area = Ui.ScreenBounds(main);
+                Point farBottom = new Point(area.X + area.Width / 2, area.Bottom - 16);
+                Drag(moved, farBottom);
+                Ui.Mouse("mouseup", new Point(farBottom.X + 1, farBottom.Y));
+
+                Rectangle m = Ui.ScreenBounds(moved);
+                Assert.True(m.Top >= Ui.ScreenBounds(other).Bottom && m.Top >= Ui.ScreenBounds(main.TabView).Bottom, m.ToString());
+                Assert.InRange(m.Width, area.Width - 10, area.Width);
+            }
+        }
+    }
+}
