@@ -193,7 +193,7 @@ namespace EvroVio.UI.Docking
 				ShowInTaskbar = false;
 				StartPosition = FormStartPosition.Manual;
 				TopMost = true;
-				SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
+				SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint, true);
 			}
 
 			public HotTrackStyle Style

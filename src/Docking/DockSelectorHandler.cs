@@ -33,7 +33,7 @@ namespace EvroVio.UI.Docking
 				Enabled = false;
 
 				SetStyle(ControlStyles.UserPaint, true);
-				SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
+				// Not double buffered: Mono then shows the whole window and ignores its Region.
 				SetStyle(ControlStyles.AllPaintingInWmPaint, true);
 				SetStyle(ControlStyles.Selectable, false);
 				SetStyle(ControlStyles.ResizeRedraw, false);
@@ -125,7 +125,7 @@ namespace EvroVio.UI.Docking
 				Enabled = false;
 
 				SetStyle(ControlStyles.UserPaint, true);
-				SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
+				// Not double buffered: Mono then shows the whole window and ignores its Region.
 				SetStyle(ControlStyles.AllPaintingInWmPaint, true);
 				SetStyle(ControlStyles.Selectable, false);
 				SetStyle(ControlStyles.ResizeRedraw, false);
