@@ -615,6 +615,10 @@ namespace EvroVio.UI.Docking
 									autoHideTab.Container.RemoveTab(autoHideTab);
 								break;
 							default://Both Dockable and Tabbed Document
+								// A docked pane keeps its place, to come back to it when made
+								// Dockable again.
+								if (e.OldDockType == DockType.Dockable && c.Instance.Parent is DockContainerControl)
+									_CompactContainers[c] = new CompactDisplaceBackup((ICompactContainer)c.Instance.Parent, c.Position);
 								var ctl_tr = c as ITab;
 								if (ctl_tr != null && ctl_tr.Container != null)
 								{

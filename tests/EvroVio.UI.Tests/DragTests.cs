@@ -58,18 +58,23 @@ namespace EvroVio.UI.Tests
                 main.PutRight(target);
                 Ui.Pump();
                 CompactPosition before = moved.DockPosition;
-                int forms = Application.OpenForms.Count;
+                System.Collections.Generic.List<Form> shown = new System.Collections.Generic.List<Form>();
+                foreach (Form open in Application.OpenForms)
+                    if (open.Visible) shown.Add(open);
 
                 Point center = Center(target);
                 Drag(moved, new Point(center.X - 30, center.Y));
-                Assert.True(Application.OpenForms.Count > forms);
+                int guides = 0;
+                foreach (Form open in Application.OpenForms)
+                    if (open.Visible && !shown.Contains(open)) guides++;
+                Assert.True(guides > 0);
                 Ui.Xdotool("key Escape");
                 Ui.Pump();
                 Ui.Mouse("mouseup", new Point(center.X - 29, center.Y));
 
                 Assert.Equal(before, moved.DockPosition);
                 foreach (Form open in Application.OpenForms)
-                    Assert.True(open == form || !open.Visible, open.GetType().Name + " still shown");
+                    Assert.True(shown.Contains(open) || !open.Visible, open.GetType().Name + " still shown");
             }
         }
 
