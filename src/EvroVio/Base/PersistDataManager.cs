@@ -5,6 +5,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.ComponentModel;
 using System.Collections.Generic;
 using System.Windows.Forms;
+using EvroVio.Serialization.Formatters;
 
 namespace EvroVio.Base
 {
@@ -408,7 +409,7 @@ namespace EvroVio.Base
                 }
                 case PersistDataFormat.Xml:
                 {
-                    formatter = new BinaryFormatter(_Selector, new StreamingContext(StreamingContextStates.All));
+                    formatter = new XmlFormatter(_Selector, new StreamingContext(StreamingContextStates.All));
                     break;
                 }
             }
