@@ -28,6 +28,14 @@ namespace EvroVio.UI.Design
                 designerActionUISvc = GetService(typeof(DesignerActionUIService)) as DesignerActionUIService;
             }
 
+            /// <summary>
+            /// Services come from the component's site.
+            /// </summary>
+            private new object GetService(Type serviceType)
+            {
+                return (Component.Site != null) ? Component.Site.GetService(serviceType) : null;
+            }
+
             private PropertyDescriptor GetPropertyByName(String propName)
             {
                 PropertyDescriptor pd;
@@ -293,6 +301,8 @@ namespace EvroVio.UI.Design
 
         protected override bool GetHitTest(Point point)
         {
+            // The designer passes screen coordinates.
+            point = _DockContainer.PointToClient(point);
             ICompactContainer target = ((ICompactContainer)_DockContainer).GetContainerAtPoint(point);
 
             if (target != null)

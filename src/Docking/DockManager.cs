@@ -106,7 +106,7 @@ namespace EvroVio.UI.Docking
 		/// <remarks>
 		/// Setting this property to true will also set the active DockManager.
 		/// </remarks>
-		[DefaultValue(true)]
+		[DefaultValue(false)]
 		[Browsable(true)]
 		[Description("Gets or sets whether this DockManager is the active DockManager.")]
 		public bool IsActive
@@ -433,6 +433,7 @@ namespace EvroVio.UI.Docking
 		/// <param name="linkedForm">The System.Windows.Form control to use for setting a parent object.</param>
 		DockManager(Form linkedForm)
 		{
+			Managers.Add(this);
 			_LinkedForm = linkedForm;
 			_TrackStyle = HotTrackStyle.Default;
 			// The filter watches WM_MOUSEMOVE and message 0x21 and is given this manager as its

@@ -21,6 +21,7 @@ namespace EvroVio.UI.Docking.Layout
     /// CompactPosition.Invalid(Level=-2) means invalid position that cannot find any mapping.
     /// </summary>
     [Serializable()]
+    [System.ComponentModel.TypeConverter(typeof(CompactPositionConverter))]
     public struct CompactPosition
     {
         /// <summary>
@@ -98,7 +99,7 @@ namespace EvroVio.UI.Docking.Layout
         /// </summary>
         /// <param name="pos">Encoding of position, each 64 bit depicts 32 levels (2 bits for each left, right, top or bottom)</param>
         /// <param name="level">How many number of levels for position depicts, it could be -1 if Self or -2 if Invalid</param>
-        internal CompactPosition(ulong pos, int level)
+        public CompactPosition(ulong pos, int level)
         {
             // Nothing checks these values. Callers must keep pos within the bits that level uses.
             _Pos = pos;

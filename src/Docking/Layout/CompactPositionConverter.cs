@@ -46,19 +46,15 @@ namespace EvroVio.UI.Docking.Layout
 			// gives the tokens "12" and " 3".
 			char separator = culture.TextInfo.ListSeparator[0];
 			string[] tokens = text.Split(new char[] { separator } );
-			ulong[] values = new ulong[tokens.Length];
 			TypeConverter converter = TypeDescriptor.GetConverter(typeof(ulong));
-			// Every token is parsed before the count is checked, so a bad number throws the ulong
-			// converter's exception even when the count is also wrong.
-			for (int i = 0; i < values.Length; i++)
-			{
-				values[i] = (ulong)converter.ConvertFromString(context, culture, tokens[i]);
-			}
-			if (values.Length != 2)
+			if (tokens.Length != 2)
 			{
 				throw new ArgumentException("Text Parse Failed: Wrong Format");
 			}
-			return new CompactPosition(values[0], (int)values[1]);
+			// The value is an unsigned path and the level a signed int, so Self ("0, -1") parses.
+			ulong path = (ulong)converter.ConvertFromString(context, culture, tokens[0]);
+			int level = (int)TypeDescriptor.GetConverter(typeof(int)).ConvertFromString(context, culture, tokens[1]);
+			return new CompactPosition(path, level);
 		}
 
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
