@@ -30,6 +30,41 @@ namespace EvroVio.UI.Docking
 		/// hiding the form.
 		/// </summary>
 		bool _ForceExit;
+#if !WIN32API
+		/// <summary>
+		/// The frame edge being dragged (its hit-test code), where no system sizing loop follows
+		/// the drag (Mono), with the mouse and the bounds at its start.
+		/// </summary>
+		int _SizingEdge;
+		Point _SizingMouse;
+		Rectangle _SizingBounds;
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			if (_SizingEdge != 0)
+			{
+				int dx = MousePosition.X - _SizingMouse.X, dy = MousePosition.Y - _SizingMouse.Y;
+				Rectangle r = _SizingBounds;
+				if (_SizingEdge == User32.HTLEFT || _SizingEdge == User32.HTTOPLEFT || _SizingEdge == User32.HTBOTTOMLEFT)
+					r = Rectangle.FromLTRB(r.Left + dx, r.Top, r.Right, r.Bottom);
+				if (_SizingEdge == User32.HTRIGHT || _SizingEdge == User32.HTTOPRIGHT || _SizingEdge == User32.HTBOTTOMRIGHT)
+					r.Width += dx;
+				if (_SizingEdge == User32.HTTOP || _SizingEdge == User32.HTTOPLEFT || _SizingEdge == User32.HTTOPRIGHT)
+					r = Rectangle.FromLTRB(r.Left, r.Top + dy, r.Right, r.Bottom);
+				if (_SizingEdge == User32.HTBOTTOM || _SizingEdge == User32.HTBOTTOMLEFT || _SizingEdge == User32.HTBOTTOMRIGHT)
+					r.Height += dy;
+				Bounds = r;
+			}
+		}
+
+		protected override void OnMouseUp(MouseEventArgs e)
+		{
+			base.OnMouseUp(e);
+			_SizingEdge = 0;
+			Capture = false;
+		}
+#endif
 		
 		public DockType DockType
 		{
@@ -281,6 +316,20 @@ namespace EvroVio.UI.Docking
 					}
 					break;
 				}
+#if !WIN32API
+				// A press on the self-drawn frame starts resizing it.
+				case User32.WM_NCLBUTTONDOWN:
+					if ((int)m.WParam >= User32.HTLEFT && (int)m.WParam <= User32.HTBOTTOMRIGHT)
+					{
+						_SizingEdge = (int)m.WParam;
+						_SizingMouse = MousePosition;
+						_SizingBounds = Bounds;
+						Capture = true;
+						return;
+					}
+					base.WndProc(ref m);
+					break;
+#endif
 				case User32.WM_NCHITTEST:
 				{
 					// Hit-testing is only refined outside the client area; points inside keep the
