@@ -1209,6 +1209,16 @@ namespace EvroVio.UI.Docking
             }
         }
 
+        /// <summary>
+        /// Focus entering the content (a click into it, where no WM_MOUSEACTIVATE comes, as under
+        /// Mono) makes this the active control too.
+        /// </summary>
+        protected override void OnEnter(EventArgs e)
+        {
+            base.OnEnter(e);
+            DockManager.ActiveControl = this;
+        }
+
         protected override void OnLostFocus(EventArgs e)
         {
             base.OnLostFocus(e);
