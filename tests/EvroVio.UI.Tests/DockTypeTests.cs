@@ -23,12 +23,9 @@ namespace EvroVio.UI.Tests
         public void EachDockTypeFromDockableAndBack()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main))
+            DockControl pane, other;
+            using (Form form = Ui.ShowTwoPanes(out main, out pane, out other))
             {
-                DockControl pane = Ui.Pane("Pane"), other = Ui.Pane("Other");
-                main.PutLeft(pane);
-                main.PutRight(other);
-                Ui.Pump();
                 CompactPosition position = pane.DockPosition;
 
                 pane.DockType = DockType.Floating;

@@ -28,12 +28,9 @@ namespace EvroVio.UI.Tests
         public void DropOnASideGuideDocksThePaneAtThatSide()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main, 700, 500))
+            DockControl moved, target;
+            using (Form form = Ui.ShowTwoPanes(out main, out moved, out target, 700, 500))
             {
-                DockControl moved = Ui.Pane("Moved"), target = Ui.Pane("Target");
-                main.PutLeft(moved);
-                main.PutRight(target);
-                Ui.Pump();
                 CompactPosition expected = target.DockPosition.ToLeft();
 
                 Point center = Center(target);
@@ -51,12 +48,9 @@ namespace EvroVio.UI.Tests
         public void EscapeCancelsTheDragAndHidesTheGuides()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main, 700, 500))
+            DockControl moved, target;
+            using (Form form = Ui.ShowTwoPanes(out main, out moved, out target, 700, 500))
             {
-                DockControl moved = Ui.Pane("Moved"), target = Ui.Pane("Target");
-                main.PutLeft(moved);
-                main.PutRight(target);
-                Ui.Pump();
                 CompactPosition before = moved.DockPosition;
                 System.Collections.Generic.List<Form> shown = new System.Collections.Generic.List<Form>();
                 foreach (Form open in Application.OpenForms)

@@ -40,12 +40,9 @@ namespace EvroVio.UI.Tests
         public void PanesFollowTheFormWhenItIsResized()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main))
+            DockControl left, right;
+            using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
             {
-                DockControl left = Ui.Pane("Left"), right = Ui.Pane("Right");
-                main.PutLeft(left);
-                main.PutRight(right);
-                Ui.Pump();
                 int before = Ui.ScreenBounds(right).Right;
 
                 form.ClientSize = new Size(800, 500);
@@ -60,12 +57,9 @@ namespace EvroVio.UI.Tests
         public void DraggingTheGapMovesTheSplitterUnlessCancelled()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main))
+            DockControl left, right;
+            using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
             {
-                DockControl left = Ui.Pane("Left"), right = Ui.Pane("Right");
-                main.PutLeft(left);
-                main.PutRight(right);
-                Ui.Pump();
                 int moved = 0;
                 bool cancel = true;
                 main.SplitterMoving += (s, e) => e.Cancel = cancel;
@@ -91,12 +85,9 @@ namespace EvroVio.UI.Tests
         public void EscapeCancelsASplitterDrag()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main))
+            DockControl left, right;
+            using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
             {
-                DockControl left = Ui.Pane("Left"), right = Ui.Pane("Right");
-                main.PutLeft(left);
-                main.PutRight(right);
-                Ui.Pump();
                 int width = left.Width;
                 Point start = Gap(left);
 
@@ -113,12 +104,9 @@ namespace EvroVio.UI.Tests
         public void AutoHideGoesToTheNearestBarAndComesBackToItsPlace()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main))
+            DockControl left, right;
+            using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
             {
-                DockControl left = Ui.Pane("Left"), right = Ui.Pane("Right");
-                main.PutLeft(left);
-                main.PutRight(right);
-                Ui.Pump();
                 CompactPosition position = left.DockPosition;
 
                 left.DockType = DockType.AutoHide;

@@ -110,6 +110,18 @@ namespace EvroVio.UI.Tests
             return Show(form);
         }
 
+        /// <summary>A shown main container with one pane put left and one put right.</summary>
+        public static Form ShowTwoPanes(out DockMainContainerControl main, out DockControl left, out DockControl right, int width = 600, int height = 400)
+        {
+            Form form = ShowContainer(out main, width, height);
+            left = Pane("Left");
+            right = Pane("Right");
+            main.PutLeft(left);
+            main.PutRight(right);
+            Pump();
+            return form;
+        }
+
         public static DockControl Pane(string caption)
         {
             return new DockControl { Caption = caption, TabTitle = caption };
