@@ -138,15 +138,6 @@ namespace EvroVio.UI.Docking
 		}
 
 
-		protected override CreateParams CreateParams
-		{
-			get
-			{
-				CreateParams cp = base.CreateParams;
-				return cp;
-			}
-		}
-
 		/// <summary>
 		/// Creates a new instance of the FloatForm class.
 		/// </summary>
