@@ -26,8 +26,6 @@ namespace EvroVio.UI.Tests
             DockControl pane, other;
             using (Form form = Ui.ShowTwoPanes(out main, out pane, out other))
             {
-                CompactPosition position = pane.DockPosition;
-
                 pane.DockType = DockType.Floating;
                 Ui.Pump();
                 Assert.IsType<FloatForm>(pane.FindForm());
@@ -36,7 +34,6 @@ namespace EvroVio.UI.Tests
                 Ui.Pump();
                 Assert.IsType<DockContainerControl>(pane.Parent);
 
-                pane.DockType = DockType.Dockable;
                 DockControl docked = Ui.Pane("Docked");
                 main.PutLeft(docked);
                 Ui.Pump();
