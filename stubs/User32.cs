@@ -89,8 +89,9 @@ namespace EvroVio.UI.Win32 {
 					control.Invalidate();
 				}
 			}
+			// Raised only: Mono's call with no window to place after would also activate it.
 			if ((uFlags & SWP_NOZORDER) == 0 && hWndInsertAfter == new IntPtr(HWND_TOP))
-				CallXplatUI("SetZOrder", hWnd, IntPtr.Zero, false, false);
+				CallXplatUI("SetZOrder", hWnd, IntPtr.Zero, true, false);
 			if ((uFlags & SWP_NOACTIVATE) == 0 && control is Form && control.Visible)
 				((Form)control).Activate();
 			return true;

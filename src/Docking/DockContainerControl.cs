@@ -1153,6 +1153,9 @@ namespace EvroVio.UI.Docking {
                         ITab tab = tabs[i];
 
                         singleContainer = g.BeginContainer();
+                        // A no-op in GDI+; Mono's libgdiplus applies the side bars' clip unrotated
+                        // inside a new container until its clip or transform is set.
+                        g.ResetClip();
 
                         rect.Width = render.MeasureTabContent(g, tab, i, single, single, TabType.AutoHide, WindowStatus.Inactive, font, format).ToSize().Width + 1;
 

@@ -64,6 +64,21 @@ namespace EvroVio.UI.Docking
 			_SizingEdge = 0;
 			Capture = false;
 		}
+
+		/// <summary>
+		/// Mono selects and focuses a control of every form it shows, ShowWithoutActivation or not:
+		/// shown disabled, the form has none to focus, and the focus and the active pane stay where
+		/// they were, as on Windows. The handle is read first, so that the window is made enabled (one
+		/// made disabled never takes the focus).
+		/// </summary>
+		protected override void SetVisibleCore(bool value)
+		{
+			bool enabled = Enabled;
+			if (value && ShowWithoutActivation && Handle != IntPtr.Zero)
+				Enabled = false;
+			base.SetVisibleCore(value);
+			Enabled = enabled;
+		}
 #endif
 		
 		public DockType DockType

@@ -18,12 +18,6 @@ namespace EvroVio.UI.Tests
             Ui.Mouse("", new Point(to.X + 1, to.Y));
         }
 
-        static Point Center(Control control)
-        {
-            Rectangle r = Ui.ScreenBounds(control);
-            return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
-        }
-
         [Fact]
         public void DropOnASideGuideDocksThePaneAtThatSide()
         {
@@ -33,7 +27,7 @@ namespace EvroVio.UI.Tests
             {
                 CompactPosition expected = target.DockPosition.ToLeft();
 
-                Point center = Center(target);
+                Point center = Ui.Center(target);
                 Drag(moved, new Point(center.X - 30, center.Y));
                 Ui.Mouse("mouseup", new Point(center.X - 29, center.Y));
 
@@ -56,7 +50,7 @@ namespace EvroVio.UI.Tests
                 foreach (Form open in Application.OpenForms)
                     if (open.Visible) shown.Add(open);
 
-                Point center = Center(target);
+                Point center = Ui.Center(target);
                 Drag(moved, new Point(center.X - 30, center.Y));
                 int guides = 0;
                 foreach (Form open in Application.OpenForms)

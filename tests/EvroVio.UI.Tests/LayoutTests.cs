@@ -125,6 +125,72 @@ namespace EvroVio.UI.Tests
         }
 
         [Fact]
+        public void ASlidOutPaneLeavesTheActivePaneAndSlidesBackUnlessClickedInto()
+        {
+            DockMainContainerControl main;
+            DockControl left, right;
+            using (new WindowManager())
+            using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
+            {
+                left.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                right.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                right.DockType = DockType.AutoHide;
+                Ui.Mouse("click", Ui.Center(left));
+                Rectangle client = Ui.ScreenBounds(main);
+                Point tab = new Point(client.Right + 10, client.Top + 15);
+
+                Ui.Mouse("", tab);
+                Ui.Pump(SystemInformation.MouseHoverTime + 500);
+                Form slideOut = right.FindForm();
+                Assert.True(slideOut is FloatForm && slideOut.Visible);
+                Assert.Same(left, DockManager.Active.ActiveControl);
+                Ui.Mouse("", Ui.Center(left));
+                Ui.Pump(2500);
+                Assert.False(slideOut.Visible);
+
+                Ui.Mouse("", tab);
+                Ui.Pump(SystemInformation.MouseHoverTime + 500);
+                Ui.Mouse("click", Ui.Center(right));
+                Ui.Mouse("", Ui.Center(left));
+                Ui.Pump(2500);
+                Assert.Same(right, DockManager.Active.ActiveControl);
+                Assert.True(right.FindForm() is FloatForm && right.FindForm().Visible);
+            }
+        }
+
+        [Fact]
+        public void ASideBarTabShowsItsWholeTitle()
+        {
+            DockMainContainerControl main;
+            DockControl left, right;
+            using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
+            {
+                left.TabTitle = "Explorer";
+                left.DockType = DockType.AutoHide;
+                Ui.Pump();
+                Rectangle client = Ui.ScreenBounds(main);
+                using (Bitmap bar = new Bitmap(22, client.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(bar))
+                        g.CopyFromScreen(client.Left - 22, client.Top, 0, 0, bar.Size);
+                    // Rows where the title's ink differs from the tab's background beside it.
+                    int first = -1, last = -1;
+                    for (int y = 0; y < bar.Height; y++)
+                        for (int x = 2; x < 15; x++)
+                        {
+                            Color ink = bar.GetPixel(x, y), back = bar.GetPixel(16, y);
+                            if (Math.Abs(ink.R - back.R) + Math.Abs(ink.G - back.G) + Math.Abs(ink.B - back.B) > 60)
+                            {
+                                first = (first < 0) ? y : first;
+                                last = y;
+                            }
+                        }
+                    Assert.True(first >= 0 && last - first > 30, first + ".." + last);
+                }
+            }
+        }
+
+        [Fact]
         public void MarginChangedAndSuppressLayoutReachTheirHandlers()
         {
             DockMainContainerControl main;

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
@@ -17,6 +18,27 @@ namespace EvroVio.UI.Tests
         protected UiTest()
         {
             Ui.Start();
+        }
+    }
+
+    /// <summary>A window manager (openbox) on the test display while this lives, as on a desktop.</summary>
+    sealed class WindowManager : IDisposable
+    {
+        readonly Process _Process = Process.Start(new ProcessStartInfo("openbox") { UseShellExecute = false });
+
+        /// <summary>Windows that earlier tests left open are hidden: a manager may keep them on top.</summary>
+        public WindowManager()
+        {
+            foreach (Form open in new System.Collections.Generic.List<Form>(Application.OpenForms.Cast<Form>()))
+                open.Hide();
+            Thread.Sleep(1000);
+        }
+
+        public void Dispose()
+        {
+            if (!_Process.HasExited)
+                _Process.Kill();
+            _Process.WaitForExit();
         }
     }
 
@@ -87,6 +109,12 @@ namespace EvroVio.UI.Tests
         public static System.Drawing.Rectangle ScreenBounds(Control control)
         {
             return control.RectangleToScreen(control.ClientRectangle);
+        }
+
+        public static System.Drawing.Point Center(Control control)
+        {
+            System.Drawing.Rectangle r = ScreenBounds(control);
+            return new System.Drawing.Point(r.X + r.Width / 2, r.Y + r.Height / 2);
         }
 
         /// <summary>Runs the message loop (message filters included) for a while.</summary>
