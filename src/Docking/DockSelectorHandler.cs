@@ -177,7 +177,9 @@ namespace EvroVio.UI.Docking
 			protected override void OnMouseMove(MouseEventArgs e)
 			{
 				base.OnMouseMove(e);
-				OnDragOverSelector(PointToScreen(new Point(e.X, e.Y)));
+				// The pointer now: under Mono this message can still carry the previous position,
+				// relative to the previous window.
+				OnDragOverSelector(MousePosition);
 			}
 			protected override void OnDragOver(DragEventArgs e)
 			{

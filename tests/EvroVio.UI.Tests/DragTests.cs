@@ -39,6 +39,22 @@ namespace EvroVio.UI.Tests
         }
 
         [Fact]
+        public void AMoveInOneStepToAnotherGuideDropsAtThatGuide()
+        {
+            DockMainContainerControl main;
+            DockControl moved, target;
+            using (new WindowManager())
+            using (Form form = Ui.ShowTwoPanes(out main, out moved, out target, 700, 500))
+            {
+                Point center = Ui.Center(target);
+                Drag(moved, new Point(center.X - 30, center.Y));
+                Ui.Mouse("mouseup", new Point(center.X + 30, center.Y));
+
+                Assert.True(Ui.ScreenBounds(moved).Left >= Ui.ScreenBounds(target).Right);
+            }
+        }
+
+        [Fact]
         public void EscapeCancelsTheDragAndHidesTheGuides()
         {
             DockMainContainerControl main;
