@@ -894,6 +894,7 @@ namespace EvroVio.UI.Docking
                 try
                 {
                     DockManager.DockTypeMenu.ItemClicked -= new ToolStripItemClickedEventHandler(menu_ItemClicked);
+                    DockManager.DockTypeMenu.Closing -= new ToolStripDropDownClosingEventHandler(menu_Closing);
                     DockManager.DockTypeMenu.Closed -= new ToolStripDropDownClosedEventHandler(menu_Closed);
                 }
                 catch { }
@@ -960,6 +961,7 @@ namespace EvroVio.UI.Docking
                 DockManager.HoveredControl = null;
 
             DockManager.DockTypeMenu.ItemClicked -= new ToolStripItemClickedEventHandler(menu_ItemClicked);
+            DockManager.DockTypeMenu.Closing -= new ToolStripDropDownClosingEventHandler(menu_Closing);
             DockManager.DockTypeMenu.Closed -= new ToolStripDropDownClosedEventHandler(menu_Closed);
 
             DockManager.Controls.Remove(this);
@@ -2025,6 +2027,7 @@ namespace EvroVio.UI.Docking
                 if (checkedItem != null)
                 {
                     menu.ItemClicked += new ToolStripItemClickedEventHandler(menu_ItemClicked);
+                    menu.Closing += new ToolStripDropDownClosingEventHandler(menu_Closing);
                     menu.Closed += new ToolStripDropDownClosedEventHandler(menu_Closed);
                     menu.Show(this, mousePosition);
                 }
@@ -2058,8 +2061,27 @@ namespace EvroVio.UI.Docking
                 // Detach here as well as in menu_Closed so a click does not leave this control
                 // subscribed to the shared menu.
                 menu.ItemClicked -= new ToolStripItemClickedEventHandler(menu_ItemClicked);
+                menu.Closing -= new ToolStripDropDownClosingEventHandler(menu_Closing);
                 menu.Closed -= new ToolStripDropDownClosedEventHandler(menu_Closed);
             }
+        }
+
+        /// <summary>
+        /// A close for a clicked item that comes before ItemClicked, or without it (Mono's Enter
+        /// key), takes the item still selected. Under X the window manager's activation of this
+        /// control's form can reach it only after the click that opened the menu: a focus change to
+        /// that form leaves the menu open, as on Windows, where the activation comes first.
+        /// </summary>
+        void menu_Closing(object sender, ToolStripDropDownClosingEventArgs e)
+        {
+            ContextMenuStrip menu = (ContextMenuStrip)sender;
+
+            if (e.CloseReason == ToolStripDropDownCloseReason.AppFocusChange && Form.ActiveForm == FindForm())
+                e.Cancel = true;
+            else if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked)
+                foreach (ToolStripItem item in menu.Items)
+                    if (item.Selected)
+                        menu_ItemClicked(sender, new ToolStripItemClickedEventArgs(item));
         }
 
         void menu_Closed(object sender, ToolStripDropDownClosedEventArgs e)
@@ -2069,6 +2091,7 @@ namespace EvroVio.UI.Docking
                 ContextMenuStrip menu = sender as ContextMenuStrip;
 
                 menu.ItemClicked -= new ToolStripItemClickedEventHandler(menu_ItemClicked);
+                menu.Closing -= new ToolStripDropDownClosingEventHandler(menu_Closing);
                 menu.Closed -= new ToolStripDropDownClosedEventHandler(menu_Closed);
             }
         }

@@ -545,6 +545,10 @@ namespace EvroVio.UI.Docking
                             this.SelectedTab = downTab;
                         else
                             this.Invalidate(); // full repaint required to get this control to look like it was selected
+                        // The focus goes into the clicked tab's page (not the one shown at the
+                        // press), which makes its pane the active one.
+                        if (downTab.Page is Control)
+                            ((Control)downTab.Page).Select();
                         this.Capture = true;
                     }
                 }
@@ -845,12 +849,9 @@ namespace EvroVio.UI.Docking
                     g.EndContainer(container2);
                     #endregion
 
-                    // Excluding the button block before translating keeps scrolled tabs from
-                    // painting under the buttons.
-                    g.ExcludeClip(tabDisplay);
-                    // Opening the container after ExcludeClip keeps that exclusion in force. Clip
-                    // regions set inside a GDI+ container are bounded by the clip current when it
-                    // opened, so the per-tab clip assignments below cannot widen it.
+                    // Each tab's clip below leaves out the button block, so scrolled tabs do not
+                    // paint under the buttons (libgdiplus would move an exclusion made before the
+                    // container by the scroll offset).
                     g.TranslateTransform(_TabOffset, 0);
 
                     //now iterate tabs once more and draw the background just for them
@@ -917,14 +918,17 @@ namespace EvroVio.UI.Docking
 
                             // reduce the size of the clip area so we can only draw within these bounds, slightly larger than our tab (GDI+ can be a bit slack sometimes)
                             g.Clip = new Region(new Rectangle(d.X + overlapAmount + 1, d.Y - 2, d.Width - overlapAmount + 1, d.Height + 4));
+                            g.ExcludeClip(new Rectangle(tabDisplay.X - _TabOffset, tabDisplay.Y, tabDisplay.Width, tabDisplay.Height));
                             container2 = g.BeginContainer();
                             {
                                 tabStatus = GetTabStatus(currentTab);
                                 // Own container for the mirrored background: ending it restores
                                 // transform and clip (Mono's ResetTransform after a mirror empties
-                                // the clip, and the title then draws nothing).
+                                // the clip, and the title then draws nothing). The mirror is
+                                // multiplied in: libgdiplus would drop the scroll offset if it
+                                // were assigned; GDI+ composes it either way.
                                 GraphicsContainer background = g.BeginContainer();
-                                g.Transform = tabTransform;
+                                g.MultiplyTransform(tabTransform);
 
                                 //make sure you match this up with the call in MeasureIconRectangle()
                                 render.DrawTabBackground(g, currentTab, i, d, rect, this._TabType, tabStatus);

@@ -19,6 +19,105 @@ namespace EvroVio.UI.Tests
             return view.PointToScreen(new Point(button.X + button.Width / 2, button.Y + button.Height / 2));
         }
 
+        static readonly BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
+
+        /// <summary>The dock-type button (▾) of a pane's heading, in screen coordinates.</summary>
+        static Point DockTypeButton(DockControl pane)
+        {
+            Rectangle heading = pane.AdjustRectNoBorder(new Rectangle(0, 0, pane.ClientSize.Width, pane.HeadingSize));
+            Rectangle button = (Rectangle)typeof(DockControl).GetMethod("GetButtonRectangle", Hidden).Invoke(pane, new object[] { heading, ButtonType.DockType, WindowStatus.Inactive });
+            return pane.PointToScreen(new Point(button.X + button.Width / 2, button.Y + button.Height / 2));
+        }
+
+        static Rectangle TabRectangle(TabContainerView view, ITab tab)
+        {
+            return view.RectangleToScreen((Rectangle)typeof(TabContainerView).GetMethod("GetTabRect", Hidden).Invoke(view, new object[] { tab }));
+        }
+
+        [Fact]
+        public void AMenuPickTakesEffectByMouseOrKeyAndOneClickOpensTheMenu()
+        {
+            DockMainContainerControl main;
+            DockControl pane, other;
+            using (new WindowManager())
+            using (Form form = Ui.ShowTwoPanes(out main, out pane, out other))
+            {
+                ContextMenuStrip menu = DockManager.Active.DockTypeMenu;
+                other.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+
+                // By key, Mono closes the menu without raising ItemClicked.
+                Ui.Mouse("click", DockTypeButton(other));
+                Ui.Mouse("", new Point(menu.Right + 40, menu.Bottom + 40));
+                Ui.Xdotool("key Down Return");
+                Ui.Pump();
+                Assert.Equal(DockType.Floating, other.DockType);
+
+                // With the floating window active, the main window's activation reaches the
+                // program after the click on the button.
+                Ui.Mouse("click", Ui.Center(other));
+                Ui.Mouse("click", DockTypeButton(pane));
+                Assert.True(menu.Visible);
+                Rectangle autoHide = menu.RectangleToScreen(menu.Items[3].Bounds);
+                Ui.Mouse("click", new Point(autoHide.X + 10, autoHide.Y + autoHide.Height / 2));
+                Assert.Equal(DockType.AutoHide, pane.DockType);
+            }
+        }
+
+        [Fact]
+        public void TheClickedDocumentBecomesTheActivePane()
+        {
+            DockMainContainerControl main;
+            using (Form form = Ui.ShowContainer(out main))
+            {
+                DockControl first = Ui.Pane("First"), second = Ui.Pane("Second");
+                foreach (DockControl document in new[] { first, second })
+                {
+                    document.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                    main.PutLeft(document);
+                    document.DockType = DockType.TabbedDocument;
+                }
+                main.TabView.SelectedTab = first;
+                Ui.Pump();
+
+                Ui.Mouse("click", Ui.Center(TabRectangle(main.TabView, second)));
+                Assert.Same(second, DockManager.Active.ActiveControl);
+                Ui.Mouse("click", Ui.Center(TabRectangle(main.TabView, first)));
+                Assert.Same(first, DockManager.Active.ActiveControl);
+            }
+        }
+
+        [Fact]
+        public void AScrolledStripDrawsEachTabBackgroundUnderItsTitle()
+        {
+            DockMainContainerControl main;
+            using (Form form = Ui.ShowContainer(out main, 260, 200))
+            {
+                DockControl[] documents = { Ui.Pane("Document"), Ui.Pane("Explorer"), Ui.Pane("Properties"), Ui.Pane("Output") };
+                foreach (DockControl document in documents)
+                {
+                    main.PutLeft(document);
+                    document.DockType = DockType.TabbedDocument;
+                }
+                main.TabView.SelectedTab = documents[3];
+                Ui.Pump();
+                Assert.True((int)typeof(TabContainerView).GetField("_TabOffset", Hidden).GetValue(main.TabView) < -30);
+
+                // Along a row through the third tab, past its slanted edge, no pixel is the
+                // strip's own colour (taken above the tabs).
+                Rectangle tab = TabRectangle(main.TabView, documents[2]);
+                using (Bitmap strip = new Bitmap(tab.Width, tab.Height))
+                {
+                    using (Graphics g = Graphics.FromImage(strip))
+                        g.CopyFromScreen(tab.Location, Point.Empty, strip.Size);
+                    int stripColor = strip.GetPixel(tab.Width / 2, 0).ToArgb(), bare = 0;
+                    for (int x = tab.Height; x < tab.Width - 8; x++)
+                        if (strip.GetPixel(x, tab.Height / 2).ToArgb() == stripColor)
+                            bare++;
+                    Assert.Equal(0, bare);
+                }
+            }
+        }
+
         [Fact]
         public void EachDockTypeFromDockableAndBack()
         {

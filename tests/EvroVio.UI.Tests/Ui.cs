@@ -113,7 +113,11 @@ namespace EvroVio.UI.Tests
 
         public static System.Drawing.Point Center(Control control)
         {
-            System.Drawing.Rectangle r = ScreenBounds(control);
+            return Center(ScreenBounds(control));
+        }
+
+        public static System.Drawing.Point Center(System.Drawing.Rectangle r)
+        {
             return new System.Drawing.Point(r.X + r.Width / 2, r.Y + r.Height / 2);
         }
 
