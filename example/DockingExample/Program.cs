@@ -47,6 +47,7 @@ namespace DockingExample
 
             DockManager manager = new DockManager();
             manager.IsActive = true;
+            manager.FormFactory.MaxCapacity = 2;
 
             Main.Dock = DockStyle.Fill;
             Controls.Add(Main);

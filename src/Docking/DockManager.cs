@@ -470,10 +470,12 @@ namespace EvroVio.UI.Docking
 						return false;
 					break;
 				// Tabbed documents are only supported for controls placed directly in the main
-				// container, since they move into its TabView.
+				// container, since they move into its TabView, and for closed documents, which stay
+				// in its tab container.
 				case DockType.TabbedDocument:
 					if (!(control is Control)
-					|| !(((Control)control).Parent is DockMainContainerControl))
+					|| !(((Control)control).Parent is DockMainContainerControl)
+					&& !(control.DockType == DockType.Hide && ((ITab)control).Container is TabContainer))
 						return false;
 					break;
 			}
@@ -540,8 +542,13 @@ namespace EvroVio.UI.Docking
 						{
 							case DockType.Hide:
 								// A pane hidden while Floating or Auto Hide lost its form or bar
-								// tab: it comes back as an auto-hidden pane does.
-								if (!_CompactContainers.ContainsKey(c) && c.Instance.Parent != null)
+								// tab, one hidden in a float window lost its place when the window
+								// was released, and a closed document is still in its view's tab
+								// container: each comes back as an auto-hidden pane or an open
+								// document does.
+								if (_CompactContainers.ContainsKey(c) && ((Control)_CompactContainers[c].Container).FindForm() == null)
+									_CompactContainers.Remove(c);
+								if (!_CompactContainers.ContainsKey(c) && c.Instance.Parent != null && !(((ITab)c).Container is TabContainer))
 									break;
 								goto case DockType.AutoHide;
 							case DockType.AutoHide:
@@ -723,6 +730,9 @@ namespace EvroVio.UI.Docking
 							ic.RemoveContent((ICompactContent)c);
 							main.TabView.AddTab((ITab)c);
 						}
+						// A closed document comes back as the selected tab of its view.
+						else if (((ITab)c).Container != null)
+							((ITab)c).Container.SelectedTab = (ITab)c;
 						break;
 				}
 			}
@@ -955,7 +965,11 @@ namespace EvroVio.UI.Docking
 						var frm = sndr.FindForm();
 						if (frm != null && FormFactory.ContainsForm(frm))
 						{
+#if WIN32API
+							// Mono would leave the window of a form whose owner is cleared in a
+							// hidden parent for good; the next use sets the owner again.
 							frm.Owner = null;
+#endif
 							frm.Hide();
 							frm.Controls.Clear();
 							FormFactory.ReleaseForm(frm);

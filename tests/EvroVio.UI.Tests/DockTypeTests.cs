@@ -185,6 +185,86 @@ namespace EvroVio.UI.Tests
         }
 
         [Fact]
+        public void APaneHiddenInAFloatWindowComesBackDocked()
+        {
+            DockMainContainerControl main;
+            DockControl pane, other;
+            using (Form form = Ui.ShowTwoPanes(out main, out pane, out other))
+            {
+                pane.DockType = DockType.Floating;
+                pane.DockType = DockType.Dockable;
+                pane.DockType = DockType.Hide;
+                Ui.Pump();
+                pane.DockType = DockType.Dockable;
+                Ui.Pump();
+                Assert.IsType<DockContainerControl>(pane.Parent);
+                Assert.True(pane.Visible && pane.FindForm() != null && pane.FindForm().Visible);
+            }
+        }
+
+        [Fact]
+        public void AClosedDocumentOpensAgainAsATab()
+        {
+            DockMainContainerControl main;
+            using (Form form = Ui.ShowContainer(out main))
+            {
+                DockControl first = Ui.Pane("First"), second = Ui.Pane("Second");
+                main.PutLeft(first);
+                main.PutLeft(second);
+                first.DockType = DockType.TabbedDocument;
+                second.DockType = DockType.TabbedDocument;
+                second.DockType = DockType.Hide;
+                Ui.Pump();
+
+                second.DockType = DockType.TabbedDocument;
+                Ui.Pump();
+                Assert.Equal(DockType.TabbedDocument, second.DockType);
+                Assert.Same(second, main.TabView.SelectedTab);
+                Assert.True(second.Visible && second.Parent == main.TabView);
+
+                // Made Dockable once closed, it docks as an open document made Dockable does.
+                second.DockType = DockType.Hide;
+                second.DockType = DockType.Dockable;
+                Ui.Pump();
+                Assert.IsType<FloatForm>(second.FindForm());
+                Assert.True(second.Visible && second.Parent is DockContainerControl);
+            }
+        }
+
+        [Fact]
+        public void AReusedFloatWindowShowsAboveItsOwner()
+        {
+            DockMainContainerControl main;
+            DockControl pane, other;
+            FloatFormFactory pool = DockManager.Active.FormFactory;
+            pool.MaxCapacity = 1;
+            try
+            {
+                using (Form form = Ui.ShowTwoPanes(out main, out pane, out other))
+                {
+                    // Floated, docked inside its window, then dropped back as a drop does.
+                    pane.DockType = DockType.Floating;
+                    Form floatWindow = pane.FindForm();
+                    pane.DockType = DockType.Dockable;
+                    ((ICompactContent)pane).Container.RootContainer.RemoveContent(pane);
+                    main.PutLeft(pane);
+                    Ui.Pump();
+
+                    other.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                    other.DockType = DockType.Floating;
+                    Ui.Pump();
+                    Assert.Same(floatWindow, other.FindForm());
+                    Ui.Mouse("click", Ui.Center(other));
+                    Assert.Same(other, DockManager.Active.ActiveControl);
+                }
+            }
+            finally
+            {
+                pool.MaxCapacity = 0;
+            }
+        }
+
+        [Fact]
         public void ClosingADocumentFromTheStripHidesItsTabUnlessCancelled()
         {
             DockMainContainerControl main;
