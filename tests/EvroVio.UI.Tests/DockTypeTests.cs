@@ -34,6 +34,21 @@ namespace EvroVio.UI.Tests
             return view.RectangleToScreen((Rectangle)typeof(TabContainerView).GetMethod("GetTabRect", Hidden).Invoke(view, new object[] { tab }));
         }
 
+        /// <summary>A shown container with two panes made tabbed documents, each holding a text box.</summary>
+        static Form ShowTwoDocuments(out DockMainContainerControl main, out DockControl first, out DockControl second)
+        {
+            Form form = Ui.ShowContainer(out main);
+            first = Ui.Pane("First");
+            second = Ui.Pane("Second");
+            foreach (DockControl document in new[] { first, second })
+            {
+                document.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                main.PutLeft(document);
+                document.DockType = DockType.TabbedDocument;
+            }
+            return form;
+        }
+
         [Fact]
         public void AMenuPickTakesEffectByMouseOrKeyAndOneClickOpensTheMenu()
         {
@@ -67,15 +82,9 @@ namespace EvroVio.UI.Tests
         public void TheClickedDocumentBecomesTheActivePane()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main))
+            DockControl first, second;
+            using (Form form = ShowTwoDocuments(out main, out first, out second))
             {
-                DockControl first = Ui.Pane("First"), second = Ui.Pane("Second");
-                foreach (DockControl document in new[] { first, second })
-                {
-                    document.Controls.Add(new TextBox { Dock = DockStyle.Fill });
-                    main.PutLeft(document);
-                    document.DockType = DockType.TabbedDocument;
-                }
                 main.TabView.SelectedTab = first;
                 Ui.Pump();
 
@@ -206,13 +215,9 @@ namespace EvroVio.UI.Tests
         public void AClosedDocumentOpensAgainAsATab()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main))
+            DockControl first, second;
+            using (Form form = ShowTwoDocuments(out main, out first, out second))
             {
-                DockControl first = Ui.Pane("First"), second = Ui.Pane("Second");
-                main.PutLeft(first);
-                main.PutLeft(second);
-                first.DockType = DockType.TabbedDocument;
-                second.DockType = DockType.TabbedDocument;
                 second.DockType = DockType.Hide;
                 Ui.Pump();
 
@@ -268,14 +273,9 @@ namespace EvroVio.UI.Tests
         public void ClosingADocumentFromTheStripHidesItsTabUnlessCancelled()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main))
+            DockControl first, second;
+            using (Form form = ShowTwoDocuments(out main, out first, out second))
             {
-                DockControl first = Ui.Pane("First"), second = Ui.Pane("Second");
-                main.PutLeft(first);
-                main.PutLeft(second);
-                Ui.Pump();
-                first.DockType = DockType.TabbedDocument;
-                second.DockType = DockType.TabbedDocument;
                 main.TabView.SelectedTab = second;
                 Ui.Pump();
                 bool cancel = true;
