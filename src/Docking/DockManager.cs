@@ -474,8 +474,8 @@ namespace EvroVio.UI.Docking
 				// in its tab container.
 				case DockType.TabbedDocument:
 					if (!(control is Control)
-					|| !(((Control)control).Parent is DockMainContainerControl)
-					&& !(control.DockType == DockType.Hide && ((ITab)control).Container is TabContainer))
+					|| (!(((Control)control).Parent is DockMainContainerControl)
+					&& !(control.DockType == DockType.Hide && ((ITab)control).Container is TabContainer)))
 						return false;
 					break;
 			}

@@ -849,9 +849,11 @@ namespace EvroVio.UI.Docking
                     g.EndContainer(container2);
                     #endregion
 
-                    // Each tab's clip below leaves out the button block, so scrolled tabs do not
-                    // paint under the buttons (libgdiplus would move an exclusion made before the
-                    // container by the scroll offset).
+                    // Each tab's clip below leaves out the button block, given here in the scrolled
+                    // coordinates, so scrolled tabs do not paint under the buttons (libgdiplus would
+                    // move an exclusion made before the container by the scroll offset).
+                    Rectangle buttons = tabDisplay;
+                    buttons.X -= _TabOffset;
                     g.TranslateTransform(_TabOffset, 0);
 
                     //now iterate tabs once more and draw the background just for them
@@ -918,7 +920,7 @@ namespace EvroVio.UI.Docking
 
                             // reduce the size of the clip area so we can only draw within these bounds, slightly larger than our tab (GDI+ can be a bit slack sometimes)
                             g.Clip = new Region(new Rectangle(d.X + overlapAmount + 1, d.Y - 2, d.Width - overlapAmount + 1, d.Height + 4));
-                            g.ExcludeClip(new Rectangle(tabDisplay.X - _TabOffset, tabDisplay.Y, tabDisplay.Width, tabDisplay.Height));
+                            g.ExcludeClip(buttons);
                             container2 = g.BeginContainer();
                             {
                                 tabStatus = GetTabStatus(currentTab);
