@@ -13,10 +13,9 @@ namespace EvroVio.UI.Tests
         /// <summary>The close button of a tab view's strip, in screen coordinates.</summary>
         static Point CloseButton(TabContainerView view)
         {
-            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
-            Rectangle heading = (Rectangle)typeof(TabContainerView).GetMethod("GetButtonArea", flags).Invoke(view, new object[] { AutoHideArea.Top });
-            Rectangle button = (Rectangle)typeof(TabContainerView).GetMethod("GetButtonRectangle", flags).Invoke(view, new object[] { heading, ButtonType.CloseTab, WindowStatus.Inactive });
-            return view.PointToScreen(new Point(button.X + button.Width / 2, button.Y + button.Height / 2));
+            Rectangle heading = (Rectangle)typeof(TabContainerView).GetMethod("GetButtonArea", Hidden).Invoke(view, new object[] { AutoHideArea.Top });
+            Rectangle button = (Rectangle)typeof(TabContainerView).GetMethod("GetButtonRectangle", Hidden).Invoke(view, new object[] { heading, ButtonType.CloseTab, WindowStatus.Inactive });
+            return Ui.Center(view.RectangleToScreen(button));
         }
 
         static readonly BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
@@ -26,7 +25,7 @@ namespace EvroVio.UI.Tests
         {
             Rectangle heading = pane.AdjustRectNoBorder(new Rectangle(0, 0, pane.ClientSize.Width, pane.HeadingSize));
             Rectangle button = (Rectangle)typeof(DockControl).GetMethod("GetButtonRectangle", Hidden).Invoke(pane, new object[] { heading, ButtonType.DockType, WindowStatus.Inactive });
-            return pane.PointToScreen(new Point(button.X + button.Width / 2, button.Y + button.Height / 2));
+            return Ui.Center(pane.RectangleToScreen(button));
         }
 
         static Rectangle TabRectangle(TabContainerView view, ITab tab)

@@ -29,7 +29,7 @@ namespace EvroVio.UI.Tests
         /// <summary>Windows that earlier tests left open are hidden: a manager may keep them on top.</summary>
         public WindowManager()
         {
-            foreach (Form open in new System.Collections.Generic.List<Form>(Application.OpenForms.Cast<Form>()))
+            foreach (Form open in Application.OpenForms.Cast<Form>().ToList())
                 open.Hide();
             Thread.Sleep(1000);
         }
