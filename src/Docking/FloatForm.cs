@@ -69,13 +69,18 @@ namespace EvroVio.UI.Docking
 		/// Mono selects and focuses a control of every form it shows, ShowWithoutActivation or not:
 		/// shown disabled, the form has none to focus, and the focus and the active pane stay where
 		/// they were, as on Windows. The handle is read first, so that the window is made enabled (one
-		/// made disabled never takes the focus).
+		/// made disabled never takes the focus). The window manager drops a hidden window's state
+		/// (skip taskbar), without which it focuses the window when it is shown again: the styles
+		/// are set again first.
 		/// </summary>
 		protected override void SetVisibleCore(bool value)
 		{
 			bool enabled = Enabled;
 			if (value && ShowWithoutActivation && Handle != IntPtr.Zero)
+			{
+				UpdateStyles();
 				Enabled = false;
+			}
 			base.SetVisibleCore(value);
 			Enabled = enabled;
 		}
