@@ -598,10 +598,11 @@ namespace EvroVio.UI.Docking
 
                     if (buttonRect.Contains(pt)) {
                         // The menu lists visible tabs only, tagging each item with its tab for
-                        // tabMenu_ItemClicked. Both handlers are detached again in tabMenu_Closed.
+                        // tabMenu_ItemClicked. The handlers are detached again in tabMenu_Closed.
                         ContextMenuStrip tabMenu = new ContextMenuStrip();
 
                         tabMenu.ItemClicked += tabMenu_ItemClicked;
+                        tabMenu.Closing += tabMenu_Closing;
                         tabMenu.Closed += tabMenu_Closed;
 
                         foreach (ITab tab in this.Tabs) {
@@ -850,10 +851,12 @@ namespace EvroVio.UI.Docking
                     #endregion
 
                     // Each tab's clip below leaves out the button block, given here in the scrolled
-                    // coordinates, so scrolled tabs do not paint under the buttons (libgdiplus would
-                    // move an exclusion made before the container by the scroll offset).
+                    // coordinates, so scrolled tabs do not paint under the buttons. The paint clip
+                    // is dropped first: libgdiplus would move it (and an exclusion made before the
+                    // container) by the scroll offset, cutting the tabs short of the buttons.
                     Rectangle buttons = tabDisplay;
                     buttons.X -= _TabOffset;
+                    g.ResetClip();
                     g.TranslateTransform(_TabOffset, 0);
 
                     //now iterate tabs once more and draw the background just for them
@@ -1364,10 +1367,22 @@ namespace EvroVio.UI.Docking
                 SelectedTab = (ITab)e.ClickedItem.Tag;
         }
 
+        /// <summary>
+        /// A close for a clicked item that comes without ItemClicked (Mono's Enter key) takes the
+        /// item still selected.
+        /// </summary>
+        private void tabMenu_Closing(Object sender, ToolStripDropDownClosingEventArgs e) {
+            if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked)
+                foreach (ToolStripItem item in ((ContextMenuStrip)sender).Items)
+                    if (item.Selected)
+                        tabMenu_ItemClicked(sender, new ToolStripItemClickedEventArgs(item));
+        }
+
         private void tabMenu_Closed(Object sender, ToolStripDropDownClosedEventArgs e) {
             if (sender is ContextMenuStrip) {
                 ContextMenuStrip ctMenu = (sender as ContextMenuStrip);
                 ctMenu.ItemClicked -= tabMenu_ItemClicked;
+                ctMenu.Closing -= tabMenu_Closing;
                 ctMenu.Closed -= tabMenu_Closed;
 
                 // make sure the correct button state is set (may have clicked the TabList and the mouse is now somewhere else meaning the hover state needs reset

@@ -10,12 +10,12 @@ namespace EvroVio.UI.Tests
 {
     public class DockTypeTests : UiTest
     {
-        /// <summary>The close button of a tab view's strip, in screen coordinates.</summary>
-        static Point CloseButton(TabContainerView view)
+        /// <summary>A button of a tab view's strip, in screen coordinates.</summary>
+        static Rectangle StripButton(TabContainerView view, ButtonType type)
         {
             Rectangle heading = (Rectangle)typeof(TabContainerView).GetMethod("GetButtonArea", Hidden).Invoke(view, new object[] { AutoHideArea.Top });
-            Rectangle button = (Rectangle)typeof(TabContainerView).GetMethod("GetButtonRectangle", Hidden).Invoke(view, new object[] { heading, ButtonType.CloseTab, WindowStatus.Inactive });
-            return Ui.Center(view.RectangleToScreen(button));
+            Rectangle button = (Rectangle)typeof(TabContainerView).GetMethod("GetButtonRectangle", Hidden).Invoke(view, new object[] { heading, type, WindowStatus.Inactive });
+            return view.RectangleToScreen(button);
         }
 
         static readonly BindingFlags Hidden = BindingFlags.Instance | BindingFlags.NonPublic;
@@ -95,10 +95,10 @@ namespace EvroVio.UI.Tests
         }
 
         [Fact]
-        public void AScrolledStripDrawsEachTabBackgroundUnderItsTitle()
+        public void ATabPickedFromTheListByKeyIsShownAndTheScrolledStripDrawsEachTabWhole()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main, 260, 200))
+            using (Form form = Ui.ShowContainer(out main, 200, 200))
             {
                 DockControl[] documents = { Ui.Pane("Document"), Ui.Pane("Explorer"), Ui.Pane("Properties"), Ui.Pane("Output") };
                 foreach (DockControl document in documents)
@@ -106,22 +106,33 @@ namespace EvroVio.UI.Tests
                     main.PutLeft(document);
                     document.DockType = DockType.TabbedDocument;
                 }
-                main.TabView.SelectedTab = documents[3];
+                main.TabView.SelectedTab = documents[0];
                 Ui.Pump();
-                Assert.True((int)typeof(TabContainerView).GetField("_TabOffset", Hidden).GetValue(main.TabView) < -30);
 
-                // Along a row through the third tab, past its slanted edge, no pixel is the
-                // strip's own colour (taken above the tabs).
-                Rectangle tab = TabRectangle(main.TabView, documents[2]);
-                using (Bitmap strip = new Bitmap(tab.Width, tab.Height))
+                // By key, Mono closes the tab list without raising ItemClicked.
+                Ui.Mouse("click", Ui.Center(StripButton(main.TabView, ButtonType.TabList)));
+                Ui.Xdotool("key Down Down Down Down Return");
+                Ui.Pump();
+                Assert.Same(documents[3], main.TabView.SelectedTab);
+                Assert.True((int)typeof(TabContainerView).GetField("_TabOffset", Hidden).GetValue(main.TabView) < -80);
+
+                // Along a row through each of the last two tabs, past its slanted edge and up to
+                // the buttons, no pixel is the strip's own colour (taken above the tabs).
+                int left = Ui.ScreenBounds(main.TabView).Left, buttons = StripButton(main.TabView, ButtonType.ScrollUp).Left;
+                foreach (DockControl document in new[] { documents[2], documents[3] })
                 {
-                    using (Graphics g = Graphics.FromImage(strip))
-                        g.CopyFromScreen(tab.Location, Point.Empty, strip.Size);
-                    int stripColor = strip.GetPixel(tab.Width / 2, 0).ToArgb(), bare = 0;
-                    for (int x = tab.Height; x < tab.Width - 8; x++)
-                        if (strip.GetPixel(x, tab.Height / 2).ToArgb() == stripColor)
-                            bare++;
-                    Assert.Equal(0, bare);
+                    Rectangle tab = TabRectangle(main.TabView, document);
+                    tab = Rectangle.FromLTRB(Math.Max(tab.Left, left), tab.Top, Math.Min(tab.Right, buttons), tab.Bottom);
+                    using (Bitmap strip = new Bitmap(tab.Width, tab.Height))
+                    {
+                        using (Graphics g = Graphics.FromImage(strip))
+                            g.CopyFromScreen(tab.Location, Point.Empty, strip.Size);
+                        int stripColor = strip.GetPixel(tab.Width / 2, 0).ToArgb(), bare = 0;
+                        for (int x = tab.Height; x < tab.Width - 8; x++)
+                            if (strip.GetPixel(x, tab.Height / 2).ToArgb() == stripColor)
+                                bare++;
+                        Assert.Equal(0, bare);
+                    }
                 }
             }
         }
@@ -282,12 +293,12 @@ namespace EvroVio.UI.Tests
                 main.TabView.TabClosing += (s, e) => e.Cancel = cancel;
                 main.TabView.TabClosed += (s, e) => closed++;
 
-                Ui.Mouse("click", CloseButton(main.TabView));
+                Ui.Mouse("click", Ui.Center(StripButton(main.TabView, ButtonType.CloseTab)));
                 Assert.Equal(2, main.TabView.GetAllVisibleTabs().Count);
                 Assert.Equal(0, closed);
 
                 cancel = false;
-                Ui.Mouse("click", CloseButton(main.TabView));
+                Ui.Mouse("click", Ui.Center(StripButton(main.TabView, ButtonType.CloseTab)));
                 Assert.Equal(1, closed);
                 Assert.Equal(DockType.Hide, second.DockType);
                 Assert.Equal(1, main.TabView.GetAllVisibleTabs().Count);
