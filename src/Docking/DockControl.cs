@@ -2069,15 +2069,20 @@ namespace EvroVio.UI.Docking
         /// <summary>
         /// A close for a clicked item that comes before ItemClicked, or without it (Mono's Enter
         /// key), takes the item still selected. Under X the window manager's activation of this
-        /// control's form can reach it only after the click that opened the menu: a focus change to
-        /// that form leaves the menu open, as on Windows, where the activation comes first.
+        /// control's form can reach it only after the click that opened the menu: after a focus
+        /// change to that form the menu is opened again where it was, as it stays open on Windows,
+        /// where the activation comes first (Mono takes the keys from a menu whose close is
+        /// cancelled).
         /// </summary>
         void menu_Closing(object sender, ToolStripDropDownClosingEventArgs e)
         {
             ContextMenuStrip menu = (ContextMenuStrip)sender;
 
             if (e.CloseReason == ToolStripDropDownCloseReason.AppFocusChange && Form.ActiveForm == FindForm())
-                e.Cancel = true;
+            {
+                Point location = PointToClient(menu.Location);
+                BeginInvoke(new MethodInvoker(delegate { HandleDockTypeMenu(location); }));
+            }
             else if (e.CloseReason == ToolStripDropDownCloseReason.ItemClicked)
                 foreach (ToolStripItem item in menu.Items)
                     if (item.Selected)

@@ -67,10 +67,16 @@ namespace EvroVio.UI.Tests
                 Assert.Equal(DockType.Floating, other.DockType);
 
                 // With the floating window active, the main window's activation reaches the
-                // program after the click on the button.
+                // program after the click on the button: the menu stays open and takes keys.
                 Ui.Mouse("click", Ui.Center(other));
                 Ui.Mouse("click", DockTypeButton(pane));
                 Assert.True(menu.Visible);
+                Ui.Xdotool("key Escape");
+                Ui.Pump();
+                Assert.False(menu.Visible);
+
+                Ui.Mouse("click", Ui.Center(other));
+                Ui.Mouse("click", DockTypeButton(pane));
                 Rectangle autoHide = menu.RectangleToScreen(menu.Items[3].Bounds);
                 Ui.Mouse("click", new Point(autoHide.X + 10, autoHide.Y + autoHide.Height / 2));
                 Assert.Equal(DockType.AutoHide, pane.DockType);
