@@ -257,31 +257,23 @@ namespace EvroVio.UI.Tests
         {
             DockMainContainerControl main;
             DockControl pane, other;
-            FloatFormFactory pool = DockManager.Active.FormFactory;
-            pool.MaxCapacity = 1;
-            try
+            using (new OneFloatWindowKept())
+            using (Form form = Ui.ShowTwoPanes(out main, out pane, out other))
             {
-                using (Form form = Ui.ShowTwoPanes(out main, out pane, out other))
-                {
-                    // Floated, docked inside its window, then dropped back as a drop does.
-                    pane.DockType = DockType.Floating;
-                    Form floatWindow = pane.FindForm();
-                    pane.DockType = DockType.Dockable;
-                    ((ICompactContent)pane).Container.RootContainer.RemoveContent(pane);
-                    main.PutLeft(pane);
-                    Ui.Pump();
+                // Floated, docked inside its window, then dropped back as a drop does.
+                pane.DockType = DockType.Floating;
+                Form floatWindow = pane.FindForm();
+                pane.DockType = DockType.Dockable;
+                ((ICompactContent)pane).Container.RootContainer.RemoveContent(pane);
+                main.PutLeft(pane);
+                Ui.Pump();
 
-                    other.Controls.Add(new TextBox { Dock = DockStyle.Fill });
-                    other.DockType = DockType.Floating;
-                    Ui.Pump();
-                    Assert.Same(floatWindow, other.FindForm());
-                    Ui.Mouse("click", Ui.Center(other));
-                    Assert.Same(other, DockManager.Active.ActiveControl);
-                }
-            }
-            finally
-            {
-                pool.MaxCapacity = 0;
+                other.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                other.DockType = DockType.Floating;
+                Ui.Pump();
+                Assert.Same(floatWindow, other.FindForm());
+                Ui.Mouse("click", Ui.Center(other));
+                Assert.Same(other, DockManager.Active.ActiveControl);
             }
         }
 

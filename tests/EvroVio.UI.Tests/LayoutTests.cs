@@ -130,44 +130,36 @@ namespace EvroVio.UI.Tests
             DockMainContainerControl main;
             DockControl left, right;
             // The pool keeps the slide-out's window, so the second slide-out reuses it.
-            FloatFormFactory pool = DockManager.Active.FormFactory;
-            pool.MaxCapacity = 1;
-            try
+            using (new OneFloatWindowKept())
+            using (new WindowManager())
+            using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
             {
-                using (new WindowManager())
-                using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
+                left.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                right.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                right.DockType = DockType.AutoHide;
+                Ui.Mouse("click", Ui.Center(left));
+                Rectangle client = Ui.ScreenBounds(main);
+                Point tab = new Point(client.Right + 10, client.Top + 15);
+
+                for (int hover = 0; hover < 2; hover++)
                 {
-                    left.Controls.Add(new TextBox { Dock = DockStyle.Fill });
-                    right.Controls.Add(new TextBox { Dock = DockStyle.Fill });
-                    right.DockType = DockType.AutoHide;
-                    Ui.Mouse("click", Ui.Center(left));
-                    Rectangle client = Ui.ScreenBounds(main);
-                    Point tab = new Point(client.Right + 10, client.Top + 15);
-
-                    for (int hover = 0; hover < 2; hover++)
-                    {
-                        Ui.Mouse("", tab);
-                        Ui.Pump(SystemInformation.MouseHoverTime + 500);
-                        Form slideOut = right.FindForm();
-                        Assert.True(slideOut is FloatForm && slideOut.Visible);
-                        Assert.Same(left, DockManager.Active.ActiveControl);
-                        Ui.Mouse("", Ui.Center(left));
-                        Ui.Pump(2500);
-                        Assert.False(slideOut.Visible);
-                    }
-
                     Ui.Mouse("", tab);
                     Ui.Pump(SystemInformation.MouseHoverTime + 500);
-                    Ui.Mouse("click", Ui.Center(right));
+                    Form slideOut = right.FindForm();
+                    Assert.True(slideOut is FloatForm && slideOut.Visible);
+                    Assert.Same(left, DockManager.Active.ActiveControl);
                     Ui.Mouse("", Ui.Center(left));
                     Ui.Pump(2500);
-                    Assert.Same(right, DockManager.Active.ActiveControl);
-                    Assert.True(right.FindForm() is FloatForm && right.FindForm().Visible);
+                    Assert.False(slideOut.Visible);
                 }
-            }
-            finally
-            {
-                pool.MaxCapacity = 0;
+
+                Ui.Mouse("", tab);
+                Ui.Pump(SystemInformation.MouseHoverTime + 500);
+                Ui.Mouse("click", Ui.Center(right));
+                Ui.Mouse("", Ui.Center(left));
+                Ui.Pump(2500);
+                Assert.Same(right, DockManager.Active.ActiveControl);
+                Assert.True(right.FindForm() is FloatForm && right.FindForm().Visible);
             }
         }
 

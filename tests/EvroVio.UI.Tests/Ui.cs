@@ -42,6 +42,20 @@ namespace EvroVio.UI.Tests
         }
     }
 
+    /// <summary>The active manager's float-window pool keeps one window for reuse while this lives.</summary>
+    sealed class OneFloatWindowKept : IDisposable
+    {
+        public OneFloatWindowKept()
+        {
+            DockManager.Active.FormFactory.MaxCapacity = 1;
+        }
+
+        public void Dispose()
+        {
+            DockManager.Active.FormFactory.MaxCapacity = 0;
+        }
+    }
+
     static class Ui
     {
         public const string LicenseBoxTitle = "EvroVio: Invalid License";
