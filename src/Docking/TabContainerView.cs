@@ -1111,10 +1111,10 @@ namespace EvroVio.UI.Docking
 
 
             //deflate some to account for the margins being drawn
-            tabsRect.Y += 3;
-            // Hit-testing deflates the strip by 3 and 4 px. On the 19 px strip that gives Y 3,
-            // height 15, so overlap here is 14 - 5 = 9.
-            tabsRect.Height -= 4;
+            tabsRect.Y += 5;
+            // Hit-testing deflates the strip by 5 and 6 px, as DrawTabList does, so the tabs are
+            // laid out as drawn: on the 19 px strip Y 5, height 13, overlap 12 - 5 = 7.
+            tabsRect.Height -= 6;
             if (tabsRect.Width > 0 && tabsRect.Height > 0) {
                 // A non-null tabRet on entry switches to lookup mode: the loop only fills tabRect
                 // for that tab and ignores pt. Otherwise pt must lie in the strip but outside the

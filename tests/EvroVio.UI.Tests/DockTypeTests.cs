@@ -101,41 +101,61 @@ namespace EvroVio.UI.Tests
         }
 
         [Fact]
-        public void ATabPickedFromTheListByKeyIsShownAndTheScrolledStripDrawsEachTabWhole()
+        public void ATabClickedFarAlongTheStripOrPickedFromTheListByKeyIsShownAndTheScrolledStripDrawsEachTabWhole()
         {
             DockMainContainerControl main;
-            using (Form form = Ui.ShowContainer(out main, 200, 200))
+            using (Form form = Ui.ShowContainer(out main, 600, 200))
             {
-                DockControl[] documents = { Ui.Pane("Document"), Ui.Pane("Explorer"), Ui.Pane("Properties"), Ui.Pane("Output") };
-                foreach (DockControl document in documents)
+                DockControl[] documents = new DockControl[10];
+                for (int i = 0; i < documents.Length; i++)
                 {
-                    main.PutLeft(document);
-                    document.DockType = DockType.TabbedDocument;
+                    main.PutLeft(documents[i] = Ui.Pane("Document " + i));
+                    documents[i].DockType = DockType.TabbedDocument;
                 }
                 main.TabView.SelectedTab = documents[0];
                 Ui.Pump();
 
+                // At the tabs' foot the strip's own colour (taken above the tabs) shows only left of
+                // the first tab and in the gaps between drawn tabs. A click 3 px past the last gap
+                // before the buttons, found from the pixels, lands in the drawn left part of the
+                // farthest tab that starts in view and selects it.
+                Rectangle view = Ui.ScreenBounds(main.TabView);
+                int buttons = StripButton(main.TabView, ButtonType.ScrollUp).Left, foot = StripButton(main.TabView, ButtonType.ScrollUp).Bottom;
+                int gaps = 0, gap = -2;
+                using (Bitmap strip = new Bitmap(buttons - view.Left, foot - view.Top + 1))
+                {
+                    using (Graphics g = Graphics.FromImage(strip))
+                        g.CopyFromScreen(view.Location, Point.Empty, strip.Size);
+                    for (int x = 0; x < strip.Width; x++)
+                        if (strip.GetPixel(x, strip.Height - 1) == strip.GetPixel(x, 0))
+                        {
+                            if (x != gap + 1)
+                                gaps++;
+                            gap = x;
+                        }
+                }
+                Ui.Mouse("click", new Point(view.Left + gap + 3, foot));
+                Assert.Same(documents[gaps - 1], main.TabView.SelectedTab);
+
                 // By key, Mono closes the tab list without raising ItemClicked.
                 Ui.Mouse("click", Ui.Center(StripButton(main.TabView, ButtonType.TabList)));
-                Ui.Xdotool("key Down Down Down Down Return");
+                Ui.Xdotool("key Down Down Down Down Down Down Down Down Down Down Return");
                 Ui.Pump();
-                Assert.Same(documents[3], main.TabView.SelectedTab);
+                Assert.Same(documents[9], main.TabView.SelectedTab);
                 Assert.True((int)typeof(TabContainerView).GetField("_TabOffset", Hidden).GetValue(main.TabView) < -80);
 
-                // Along a row through each of the last two tabs, past its slanted edge and up to
-                // the buttons, no pixel is the strip's own colour (taken above the tabs).
-                int left = Ui.ScreenBounds(main.TabView).Left, buttons = StripButton(main.TabView, ButtonType.ScrollUp).Left;
-                foreach (DockControl document in new[] { documents[2], documents[3] })
+                // Fully scrolled, along a row through each of the last two tabs, past its slanted
+                // edge and up to the buttons' 1 px margin, no pixel is the strip's own colour.
+                using (Bitmap strip = new Bitmap(buttons - view.Left, foot - view.Top + 1))
                 {
-                    Rectangle tab = TabRectangle(main.TabView, document);
-                    tab = Rectangle.FromLTRB(Math.Max(tab.Left, left), tab.Top, Math.Min(tab.Right, buttons), tab.Bottom);
-                    using (Bitmap strip = new Bitmap(tab.Width, tab.Height))
+                    using (Graphics g = Graphics.FromImage(strip))
+                        g.CopyFromScreen(view.Location, Point.Empty, strip.Size);
+                    foreach (DockControl document in new[] { documents[8], documents[9] })
                     {
-                        using (Graphics g = Graphics.FromImage(strip))
-                            g.CopyFromScreen(tab.Location, Point.Empty, strip.Size);
-                        int stripColor = strip.GetPixel(tab.Width / 2, 0).ToArgb(), bare = 0;
-                        for (int x = tab.Height; x < tab.Width - 8; x++)
-                            if (strip.GetPixel(x, tab.Height / 2).ToArgb() == stripColor)
+                        Rectangle tab = TabRectangle(main.TabView, document);
+                        int bare = 0;
+                        for (int x = Math.Max(tab.Left + tab.Height, view.Left); x < Math.Min(tab.Right, buttons - 1); x++)
+                            if (strip.GetPixel(x - view.Left, tab.Top + tab.Height / 2 - view.Top) == strip.GetPixel(x - view.Left, 0))
                                 bare++;
                         Assert.Equal(0, bare);
                     }
