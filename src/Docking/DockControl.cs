@@ -1237,8 +1237,10 @@ namespace EvroVio.UI.Docking
             // Any mouse activation, on the heading or content, makes this the active control.
             base.WndProc(ref m);
 
-            // WM_MOUSE_ACTIVATE
-            if (m.Msg == Win32.User32.WM_MOUSEACTIVATE)
+            // WM_MOUSE_ACTIVATE. Mono sends none: there a press on this control, or in its content
+            // (WM_PARENTNOTIFY), stands for it, also when the press activates the form.
+            if (m.Msg == Win32.User32.WM_MOUSEACTIVATE || m.Msg == Win32.User32.WM_LBUTTONDOWN ||
+                m.Msg == Win32.User32.WM_PARENTNOTIFY && (m.WParam.ToInt32() & 0xFFFF) >= Win32.User32.WM_LBUTTONDOWN)
                 DockManager.ActiveControl = this;
         }
 

@@ -134,7 +134,7 @@ namespace EvroVio.UI.Tests
             using (new WindowManager())
             using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
             {
-                left.Controls.Add(new TextBox { Dock = DockStyle.Fill });
+                left.Controls.Add(new TextBox { Dock = DockStyle.Fill, Multiline = true });
                 right.Controls.Add(new TextBox { Dock = DockStyle.Fill });
                 right.DockType = DockType.AutoHide;
                 Ui.Mouse("click", Ui.Center(left));
@@ -153,13 +153,25 @@ namespace EvroVio.UI.Tests
                     Assert.False(slideOut.Visible);
                 }
 
-                Ui.Mouse("", tab);
-                Ui.Pump(SystemInformation.MouseHoverTime + 500);
-                Ui.Mouse("click", Ui.Center(right));
-                Ui.Mouse("", Ui.Center(left));
-                Ui.Pump(2500);
-                Assert.Same(right, DockManager.Active.ActiveControl);
-                Assert.True(right.FindForm() is FloatForm && right.FindForm().Visible);
+                // After a click into the slid-out pane, one click into the other pane's content or
+                // heading makes that pane the active one, so the slide-out goes.
+                Rectangle heading = Ui.ScreenBounds(left);
+                foreach (Point into in new[] { Ui.Center(left), new Point(heading.Left + 20, heading.Top + left.HeadingSize / 2) })
+                {
+                    Ui.Mouse("", tab);
+                    Ui.Pump(SystemInformation.MouseHoverTime + 500);
+                    Ui.Mouse("click", Ui.Center(right));
+                    Ui.Mouse("", Ui.Center(left));
+                    Ui.Pump(2500);
+                    Assert.Same(right, DockManager.Active.ActiveControl);
+                    Form slideOut = right.FindForm();
+                    Assert.True(slideOut is FloatForm && slideOut.Visible);
+
+                    Ui.Mouse("click", into);
+                    Ui.Pump(3000);
+                    Assert.Same(left, DockManager.Active.ActiveControl);
+                    Assert.False(slideOut.Visible);
+                }
             }
         }
 
