@@ -33,6 +33,44 @@ namespace EvroVio.UI.Tests
             return view.RectangleToScreen((Rectangle)typeof(TabContainerView).GetMethod("GetTabRect", Hidden).Invoke(view, new object[] { tab }));
         }
 
+        /// <summary>A screen copy of the strip from the view's top left to the scroll buttons, down to their foot.</summary>
+        static Bitmap Strip(Rectangle view, int buttons, int foot)
+        {
+            Bitmap strip = new Bitmap(buttons - view.Left, foot - view.Top + 1);
+            using (Graphics g = Graphics.FromImage(strip))
+                g.CopyFromScreen(view.Location, Point.Empty, strip.Size);
+            return strip;
+        }
+
+        /// <summary>The runs of the strip's own colour (taken above the tabs) at the tabs' foot, and where the last ends.</summary>
+        static int Gaps(Rectangle view, int buttons, int foot, out int gap)
+        {
+            int gaps = 0;
+            gap = -2;
+            using (Bitmap strip = Strip(view, buttons, foot))
+                for (int x = 0; x < strip.Width; x++)
+                    if (strip.GetPixel(x, strip.Height - 1) == strip.GetPixel(x, 0))
+                    {
+                        if (x != gap + 1)
+                            gaps++;
+                        gap = x;
+                    }
+            return gaps;
+        }
+
+        /// <summary>Pixels of the strip's own colour along a row through the tab, past its slanted edge
+        /// and up to the buttons' 1 px margin.</summary>
+        static int Bare(TabContainerView tabView, ITab document, Rectangle view, int buttons, int foot)
+        {
+            Rectangle tab = TabRectangle(tabView, document);
+            int bare = 0;
+            using (Bitmap strip = Strip(view, buttons, foot))
+                for (int x = Math.Max(tab.Left + tab.Height, view.Left); x < Math.Min(tab.Right, buttons - 1); x++)
+                    if (strip.GetPixel(x - view.Left, tab.Top + tab.Height / 2 - view.Top) == strip.GetPixel(x - view.Left, 0))
+                        bare++;
+            return bare;
+        }
+
         /// <summary>A shown container with two panes made tabbed documents, each holding a text box.</summary>
         static Form ShowTwoDocuments(out DockMainContainerControl main, out DockControl first, out DockControl second)
         {
@@ -61,24 +99,33 @@ namespace EvroVio.UI.Tests
 
                 // By key, Mono closes the menu without raising ItemClicked.
                 Ui.Mouse("click", DockTypeButton(other));
-                Ui.Mouse("", new Point(menu.Right + 40, menu.Bottom + 40));
-                Ui.Xdotool("key Down Return");
-                Ui.Pump();
+                Ui.Until(() => menu.Visible);
+                Ui.Mouse("", Ui.Center(pane));
+                Ui.Key("Down Return");
+                Ui.Until(() => other.DockType == DockType.Floating);
                 Assert.Equal(DockType.Floating, other.DockType);
 
                 // With the floating window active, the main window's activation reaches the
-                // program after the click on the button: the menu stays open and takes keys.
+                // program after the click on the button (the floating window's deactivation
+                // closes the menu first): the menu stays open and takes keys.
+                Form floating = other.FindForm();
+                int activated = 0, deactivated = 0;
+                floating.Activated += (s, e) => activated++;
+                floating.Deactivate += (s, e) => deactivated++;
                 Ui.Mouse("click", Ui.Center(other));
+                Ui.Until(() => activated == 1);
                 Ui.Mouse("click", DockTypeButton(pane));
-                Assert.True(menu.Visible);
-                Ui.Xdotool("key Escape");
-                Ui.Pump();
-                Assert.False(menu.Visible);
+                Assert.True(Ui.Until(() => deactivated == 1 && menu.Visible));
+                Ui.Key("Escape");
+                Assert.True(Ui.Until(() => !menu.Visible));
 
                 Ui.Mouse("click", Ui.Center(other));
+                Ui.Until(() => activated == 2);
                 Ui.Mouse("click", DockTypeButton(pane));
+                Ui.Until(() => deactivated == 2 && menu.Visible);
                 Rectangle autoHide = menu.RectangleToScreen(menu.Items[3].Bounds);
                 Ui.Mouse("click", new Point(autoHide.X + 10, autoHide.Y + autoHide.Height / 2));
+                Ui.Until(() => pane.DockType == DockType.AutoHide);
                 Assert.Equal(DockType.AutoHide, pane.DockType);
             }
         }
@@ -94,8 +141,10 @@ namespace EvroVio.UI.Tests
                 Ui.Pump();
 
                 Ui.Mouse("click", Ui.Center(TabRectangle(main.TabView, second)));
+                Ui.Until(() => DockManager.Active.ActiveControl == second);
                 Assert.Same(second, DockManager.Active.ActiveControl);
                 Ui.Mouse("click", Ui.Center(TabRectangle(main.TabView, first)));
+                Ui.Until(() => DockManager.Active.ActiveControl == first);
                 Assert.Same(first, DockManager.Active.ActiveControl);
             }
         }
@@ -122,43 +171,24 @@ namespace EvroVio.UI.Tests
                 Rectangle view = Ui.ScreenBounds(main.TabView);
                 int buttons = StripButton(main.TabView, ButtonType.ScrollUp).Left, foot = StripButton(main.TabView, ButtonType.ScrollUp).Bottom;
                 int gaps = 0, gap = -2;
-                using (Bitmap strip = new Bitmap(buttons - view.Left, foot - view.Top + 1))
-                {
-                    using (Graphics g = Graphics.FromImage(strip))
-                        g.CopyFromScreen(view.Location, Point.Empty, strip.Size);
-                    for (int x = 0; x < strip.Width; x++)
-                        if (strip.GetPixel(x, strip.Height - 1) == strip.GetPixel(x, 0))
-                        {
-                            if (x != gap + 1)
-                                gaps++;
-                            gap = x;
-                        }
-                }
+                Ui.Until(() => (gaps = Gaps(view, buttons, foot, out gap)) > 1);
                 Ui.Mouse("click", new Point(view.Left + gap + 3, foot));
+                Ui.Until(() => main.TabView.SelectedTab == documents[gaps - 1]);
                 Assert.Same(documents[gaps - 1], main.TabView.SelectedTab);
 
                 // By key, Mono closes the tab list without raising ItemClicked.
                 Ui.Mouse("click", Ui.Center(StripButton(main.TabView, ButtonType.TabList)));
-                Ui.Xdotool("key Down Down Down Down Down Down Down Down Down Down Return");
-                Ui.Pump();
+                Ui.Key("Down Down Down Down Down Down Down Down Down Down Return");
+                Ui.Until(() => main.TabView.SelectedTab == documents[9]);
                 Assert.Same(documents[9], main.TabView.SelectedTab);
                 Assert.True((int)typeof(TabContainerView).GetField("_TabOffset", Hidden).GetValue(main.TabView) < -80);
 
-                // Fully scrolled, along a row through each of the last two tabs, past its slanted
-                // edge and up to the buttons' 1 px margin, no pixel is the strip's own colour.
-                using (Bitmap strip = new Bitmap(buttons - view.Left, foot - view.Top + 1))
+                // Fully scrolled, along a row through each of the last two tabs, no pixel is the
+                // strip's own colour once the strip is painted.
+                foreach (DockControl document in new[] { documents[8], documents[9] })
                 {
-                    using (Graphics g = Graphics.FromImage(strip))
-                        g.CopyFromScreen(view.Location, Point.Empty, strip.Size);
-                    foreach (DockControl document in new[] { documents[8], documents[9] })
-                    {
-                        Rectangle tab = TabRectangle(main.TabView, document);
-                        int bare = 0;
-                        for (int x = Math.Max(tab.Left + tab.Height, view.Left); x < Math.Min(tab.Right, buttons - 1); x++)
-                            if (strip.GetPixel(x - view.Left, tab.Top + tab.Height / 2 - view.Top) == strip.GetPixel(x - view.Left, 0))
-                                bare++;
-                        Assert.Equal(0, bare);
-                    }
+                    Ui.Until(() => Bare(main.TabView, document, view, buttons, foot) == 0);
+                    Assert.Equal(0, Bare(main.TabView, document, view, buttons, foot));
                 }
             }
         }
@@ -293,6 +323,7 @@ namespace EvroVio.UI.Tests
                 Ui.Pump();
                 Assert.Same(floatWindow, other.FindForm());
                 Ui.Mouse("click", Ui.Center(other));
+                Ui.Until(() => DockManager.Active.ActiveControl == other);
                 Assert.Same(other, DockManager.Active.ActiveControl);
             }
         }
@@ -307,16 +338,18 @@ namespace EvroVio.UI.Tests
                 main.TabView.SelectedTab = second;
                 Ui.Pump();
                 bool cancel = true;
-                int closed = 0;
-                main.TabView.TabClosing += (s, e) => e.Cancel = cancel;
+                int closing = 0, closed = 0;
+                main.TabView.TabClosing += (s, e) => { closing++; e.Cancel = cancel; };
                 main.TabView.TabClosed += (s, e) => closed++;
 
                 Ui.Mouse("click", Ui.Center(StripButton(main.TabView, ButtonType.CloseTab)));
+                Ui.Until(() => closing == 1);
                 Assert.Equal(2, main.TabView.GetAllVisibleTabs().Count);
                 Assert.Equal(0, closed);
 
                 cancel = false;
                 Ui.Mouse("click", Ui.Center(StripButton(main.TabView, ButtonType.CloseTab)));
+                Ui.Until(() => closed == 1);
                 Assert.Equal(1, closed);
                 Assert.Equal(DockType.Hide, second.DockType);
                 Assert.Equal(1, main.TabView.GetAllVisibleTabs().Count);
@@ -387,7 +420,7 @@ namespace EvroVio.UI.Tests
                 MessageFilter filter = new MessageFilter(new int[] { 0x0200 }, target, true);
                 Ui.Mouse("", new Point(form.Left + 20, form.Top + 20));
                 Ui.Mouse("", new Point(form.Left + 40, form.Top + 40));
-                Assert.True(target.Made > 1);
+                Assert.True(Ui.Until(() => target.Made > 1));
                 filter.Active = false;
             }
         }

@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using EvroVio.UI.Docking;
 using EvroVio.UI.Docking.Layout;
@@ -30,6 +32,7 @@ namespace EvroVio.UI.Tests
                 Point center = Ui.Center(target);
                 Drag(moved, new Point(center.X - 30, center.Y));
                 Ui.Mouse("mouseup", new Point(center.X - 29, center.Y));
+                Ui.Until(() => moved.DockPosition == expected);
 
                 Rectangle m = Ui.ScreenBounds(moved), t = Ui.ScreenBounds(target);
                 Assert.True(m.Right <= t.Left && m.Left >= Ui.ScreenBounds(main.TabView).Right, m + " " + t);
@@ -49,7 +52,7 @@ namespace EvroVio.UI.Tests
                 Point center = Ui.Center(target);
                 Drag(moved, new Point(center.X - 30, center.Y));
                 Ui.Mouse("mouseup", new Point(center.X + 30, center.Y));
-
+                Ui.Until(() => Ui.ScreenBounds(moved).Left >= Ui.ScreenBounds(target).Right);
                 Assert.True(Ui.ScreenBounds(moved).Left >= Ui.ScreenBounds(target).Right);
             }
         }
@@ -67,13 +70,11 @@ namespace EvroVio.UI.Tests
                     if (open.Visible) shown.Add(open);
 
                 Point center = Ui.Center(target);
+                Func<int> guides = () => Application.OpenForms.Cast<Form>().Count(open => open.Visible && !shown.Contains(open));
                 Drag(moved, new Point(center.X - 30, center.Y));
-                int guides = 0;
-                foreach (Form open in Application.OpenForms)
-                    if (open.Visible && !shown.Contains(open)) guides++;
-                Assert.True(guides > 0);
-                Ui.Xdotool("key Escape");
-                Ui.Pump();
+                Assert.True(Ui.Until(() => guides() > 0));
+                Ui.Key("Escape");
+                Ui.Until(() => guides() == 0);
                 Ui.Mouse("mouseup", new Point(center.X - 29, center.Y));
 
                 Assert.Equal(before, moved.DockPosition);
@@ -97,6 +98,7 @@ namespace EvroVio.UI.Tests
                 Point farBottom = new Point(area.X + area.Width / 2, area.Bottom - 16);
                 Drag(moved, farBottom);
                 Ui.Mouse("mouseup", new Point(farBottom.X + 1, farBottom.Y));
+                Ui.Until(() => Ui.ScreenBounds(moved).Width >= area.Width - 10);
 
                 Rectangle m = Ui.ScreenBounds(moved);
                 Assert.True(m.Top >= Ui.ScreenBounds(other).Bottom && m.Top >= Ui.ScreenBounds(main.TabView).Bottom, m.ToString());

@@ -76,6 +76,7 @@ namespace EvroVio.UI.Tests
                 Ui.Mouse("mousedown", start);
                 Ui.Mouse("", new Point(start.X + 60, start.Y));
                 Ui.Mouse("mouseup", new Point(start.X + 60, start.Y));
+                Ui.Until(() => moved == 1);
                 Assert.Equal(1, moved);
                 Assert.InRange(left.Width, width + 50, width + 70);
             }
@@ -93,8 +94,7 @@ namespace EvroVio.UI.Tests
 
                 Ui.Mouse("mousedown", start);
                 Ui.Mouse("", new Point(start.X + 60, start.Y));
-                Ui.Xdotool("key Escape");
-                Ui.Pump();
+                Ui.Key("Escape");
                 Ui.Mouse("mouseup", new Point(start.X + 60, start.Y));
                 Assert.Equal(width, left.Width);
             }
@@ -141,16 +141,17 @@ namespace EvroVio.UI.Tests
                 Rectangle client = Ui.ScreenBounds(main);
                 Point tab = new Point(client.Right + 10, client.Top + 15);
 
+                Func<bool> slidOut = () => right.FindForm() is FloatForm && right.FindForm().Visible;
                 for (int hover = 0; hover < 2; hover++)
                 {
                     Ui.Mouse("", tab);
-                    Ui.Pump(SystemInformation.MouseHoverTime + 500);
+                    Assert.True(Ui.Until(slidOut));
                     Form slideOut = right.FindForm();
-                    Assert.True(slideOut is FloatForm && slideOut.Visible);
+                    // A focus wrongly given to the shown window comes from the window manager after it.
+                    Ui.Pump(500);
                     Assert.Same(left, DockManager.Active.ActiveControl);
                     Ui.Mouse("", Ui.Center(left));
-                    Ui.Pump(2500);
-                    Assert.False(slideOut.Visible);
+                    Assert.True(Ui.Until(() => !slideOut.Visible));
                 }
 
                 // After a click into the slid-out pane, one click into the other pane's content or
@@ -159,20 +160,44 @@ namespace EvroVio.UI.Tests
                 foreach (Point into in new[] { Ui.Center(left), new Point(heading.Left + 20, heading.Top + left.HeadingSize / 2) })
                 {
                     Ui.Mouse("", tab);
-                    Ui.Pump(SystemInformation.MouseHoverTime + 500);
+                    Ui.Until(slidOut);
                     Ui.Mouse("click", Ui.Center(right));
+                    Ui.Until(() => DockManager.Active.ActiveControl == right);
                     Ui.Mouse("", Ui.Center(left));
                     Ui.Pump(2500);
                     Assert.Same(right, DockManager.Active.ActiveControl);
                     Form slideOut = right.FindForm();
-                    Assert.True(slideOut is FloatForm && slideOut.Visible);
+                    Assert.True(slidOut());
 
                     Ui.Mouse("click", into);
-                    Ui.Pump(3000);
+                    Ui.Until(() => DockManager.Active.ActiveControl == left && !slideOut.Visible);
                     Assert.Same(left, DockManager.Active.ActiveControl);
                     Assert.False(slideOut.Visible);
                 }
             }
+        }
+
+        /// <summary>The rows on the bar left of the client area where the title's ink differs from the tab's
+        /// background beside it: from the first to the last, and how many rows that spans.</summary>
+        static int InkRows(Rectangle client, out int first, out int last)
+        {
+            first = last = -1;
+            using (Bitmap bar = new Bitmap(22, client.Height))
+            {
+                using (Graphics g = Graphics.FromImage(bar))
+                    g.CopyFromScreen(client.Left - 22, client.Top, 0, 0, bar.Size);
+                for (int y = 0; y < bar.Height; y++)
+                    for (int x = 2; x < 15; x++)
+                    {
+                        Color ink = bar.GetPixel(x, y), back = bar.GetPixel(16, y);
+                        if (Math.Abs(ink.R - back.R) + Math.Abs(ink.G - back.G) + Math.Abs(ink.B - back.B) > 60)
+                        {
+                            first = (first < 0) ? y : first;
+                            last = y;
+                        }
+                    }
+            }
+            return (first < 0) ? 0 : last - first;
         }
 
         [Fact]
@@ -186,24 +211,9 @@ namespace EvroVio.UI.Tests
                 left.DockType = DockType.AutoHide;
                 Ui.Pump();
                 Rectangle client = Ui.ScreenBounds(main);
-                using (Bitmap bar = new Bitmap(22, client.Height))
-                {
-                    using (Graphics g = Graphics.FromImage(bar))
-                        g.CopyFromScreen(client.Left - 22, client.Top, 0, 0, bar.Size);
-                    // Rows where the title's ink differs from the tab's background beside it.
-                    int first = -1, last = -1;
-                    for (int y = 0; y < bar.Height; y++)
-                        for (int x = 2; x < 15; x++)
-                        {
-                            Color ink = bar.GetPixel(x, y), back = bar.GetPixel(16, y);
-                            if (Math.Abs(ink.R - back.R) + Math.Abs(ink.G - back.G) + Math.Abs(ink.B - back.B) > 60)
-                            {
-                                first = (first < 0) ? y : first;
-                                last = y;
-                            }
-                        }
-                    Assert.True(first >= 0 && last - first > 30, first + ".." + last);
-                }
+                int first = -1, last = -1;
+                Ui.Until(() => InkRows(client, out first, out last) > 30);
+                Assert.True(first >= 0 && last - first > 30, first + ".." + last);
             }
         }
 

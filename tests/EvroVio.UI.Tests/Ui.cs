@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -56,11 +57,36 @@ namespace EvroVio.UI.Tests
         }
     }
 
+    /// <summary>Counts the mouse moves, presses and releases and the key presses that reach the program's loop.</summary>
+    sealed class InputTaken : IMessageFilter
+    {
+        public int Moves, Presses, Releases, Keys;
+        public readonly HashSet<Control> Painted = new HashSet<Control>();
+
+        public bool PreFilterMessage(ref Message m)
+        {
+            switch (m.Msg)
+            {
+                case 0x0200: case 0x00A0: Moves++; break;
+                case 0x0201: case 0x0203: case 0x00A1: case 0x00A3: Presses++; break;
+                case 0x0202: case 0x00A2: Releases++; break;
+                case 0x0100: case 0x0104: Keys++; break;
+                case 0x000F:
+                    Control painted = Control.FromHandle(m.HWnd);
+                    if (painted != null)
+                        Painted.Add(painted.TopLevelControl);
+                    break;
+            }
+            return false;
+        }
+    }
+
     static class Ui
     {
         public const string LicenseBoxTitle = "EvroVio: Invalid License";
         static int _LicenseBoxesClosed;
         static Thread _Closer;
+        static readonly InputTaken _Taken = new InputTaken();
 
         public static int LicenseBoxesClosed { get { return _LicenseBoxesClosed; } }
 
@@ -71,6 +97,7 @@ namespace EvroVio.UI.Tests
                 return;
             _Closer = new Thread(CloseLicenseBoxes) { IsBackground = true };
             _Closer.Start();
+            Application.AddMessageFilter(_Taken);
             RuntimeHelpers.RunClassConstructor(typeof(UserInterfaceManager).TypeHandle);
         }
 
@@ -109,13 +136,15 @@ namespace EvroVio.UI.Tests
             }
         }
 
-        /// <summary>Shows the form at the top left of the screen and pumps its messages.</summary>
+        /// <summary>Shows the form at the top left of the screen and pumps its messages until it is painted.</summary>
         public static T Show<T>(T form) where T : Form
         {
             Start();
             form.StartPosition = FormStartPosition.Manual;
             form.Location = new System.Drawing.Point(0, 0);
+            _Taken.Painted.Clear();
             form.Show();
+            Until(() => _Taken.Painted.Contains(form));
             Pump();
             return form;
         }
@@ -147,6 +176,15 @@ namespace EvroVio.UI.Tests
             }
         }
 
+        /// <summary>Pumps until the state holds or the limit (ms) passes, and returns the state.</summary>
+        public static bool Until(Func<bool> state, int limit = 5000)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!state() && watch.ElapsedMilliseconds < limit)
+                Pump(25);
+            return state();
+        }
+
         /// <summary>A form holding a main docking container, shown at the top left.</summary>
         public static Form ShowContainer(out DockMainContainerControl main, int width = 600, int height = 400)
         {
@@ -173,10 +211,25 @@ namespace EvroVio.UI.Tests
             return new DockControl { Caption = caption, TabTitle = caption };
         }
 
-        /// <summary>Moves the real mouse (xdotool) to a screen point, then pumps.</summary>
+        /// <summary>Moves the real mouse (xdotool) to a screen point and gives the action there,
+        /// waits until the program has taken the move (Mono drops a move queued behind another),
+        /// the press and the release, then pumps.</summary>
         public static void Mouse(string action, System.Drawing.Point screen)
         {
+            bool move = Cursor.Position != screen;
+            int moves = _Taken.Moves, presses = _Taken.Presses, releases = _Taken.Releases;
             Xdotool("mousemove " + screen.X + " " + screen.Y + (action.Length > 0 ? " " + action + " 1" : ""));
+            Until(() => (!move || _Taken.Moves > moves) && (action != "click" && action != "mousedown" || _Taken.Presses > presses)
+                && (action != "click" && action != "mouseup" || _Taken.Releases > releases));
+            Pump();
+        }
+
+        /// <summary>Presses the keys (xdotool names, space separated), waits until the program has taken them, then pumps.</summary>
+        public static void Key(string keys)
+        {
+            int taken = _Taken.Keys;
+            Xdotool("key " + keys);
+            Until(() => _Taken.Keys >= taken + keys.Split(' ').Length);
             Pump();
         }
     }
