@@ -220,6 +220,21 @@ namespace EvroVio.UI.Docking
 				get { return true; }
 			}
 
+#if !WIN32API
+			/// <summary>
+			/// Shown disabled, as a FloatForm is: Mono focuses every form it shows, and the keys stay
+			/// where they were. The handle is made first, enabled, as one made disabled is never focused.
+			/// </summary>
+			protected override void SetVisibleCore(bool value)
+			{
+				bool enabled = Enabled;
+				if (value && Handle != IntPtr.Zero)
+					Enabled = false;
+				base.SetVisibleCore(value);
+				Enabled = enabled;
+			}
+#endif
+
 			protected override CreateParams CreateParams
 			{
 				get

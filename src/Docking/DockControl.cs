@@ -1239,9 +1239,19 @@ namespace EvroVio.UI.Docking
 
             // WM_MOUSE_ACTIVATE. Mono sends none: there a press on this control, or in its content
             // (WM_PARENTNOTIFY), stands for it, also when the press activates the form.
-            if (m.Msg == Win32.User32.WM_MOUSEACTIVATE || m.Msg == Win32.User32.WM_LBUTTONDOWN ||
-                m.Msg == Win32.User32.WM_PARENTNOTIFY && (m.WParam.ToInt32() & 0xFFFF) >= Win32.User32.WM_LBUTTONDOWN)
+            bool contentPressed = m.Msg == Win32.User32.WM_PARENTNOTIFY && (m.WParam.ToInt32() & 0xFFFF) >= Win32.User32.WM_LBUTTONDOWN;
+            if (m.Msg == Win32.User32.WM_MOUSEACTIVATE || m.Msg == Win32.User32.WM_LBUTTONDOWN || contentPressed)
                 DockManager.ActiveControl = this;
+
+            // Mono gives the keys to a pressed control only when its form holds them: when they
+            // were left in a pane that went to another form or bar, the pressed control takes them.
+            if (contentPressed && !FindForm().ContainsFocus)
+            {
+                Control pressed = this;
+                while (pressed.GetChildAtPoint(pressed.PointToClient(MousePosition)) != null)
+                    pressed = pressed.GetChildAtPoint(pressed.PointToClient(MousePosition));
+                pressed.Focus();
+            }
         }
 
         protected override void OnPaint(PaintEventArgs e)

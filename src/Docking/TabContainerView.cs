@@ -460,6 +460,16 @@ namespace EvroVio.UI.Docking
             base.OnResize(e);
         }
 
+        /// <summary>
+        /// The focus given to the view itself, as Mono gives it when the form is activated again
+        /// after a click into a page, goes on to the selected page.
+        /// </summary>
+        protected override void OnGotFocus(EventArgs e) {
+            base.OnGotFocus(e);
+            if (SelectedTab != null && SelectedTab.Page is Control)
+                ((Control)SelectedTab.Page).Focus();
+        }
+
         protected override void OnMouseDown(MouseEventArgs e) {
             if (e.Button == MouseButtons.Left) {
                 Point pt = e.Location;

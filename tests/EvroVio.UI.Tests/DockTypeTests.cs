@@ -198,12 +198,21 @@ namespace EvroVio.UI.Tests
         {
             DockMainContainerControl main;
             DockControl pane, other;
+            using (new WindowManager())
             using (Form form = Ui.ShowTwoPanes(out main, out pane, out other))
             {
+                RichTextBox typed = new RichTextBox { Dock = DockStyle.Fill };
+                pane.Controls.Add(new TextBox { Dock = DockStyle.Fill, Multiline = true });
+                other.Controls.Add(typed);
+                Ui.Mouse("click", Ui.Center(pane));
                 pane.DockType = DockType.Floating;
                 Ui.Pump();
                 Assert.IsType<FloatForm>(pane.FindForm());
                 Assert.True(pane.FindForm().Visible, "float visible");
+                // The keys floated away with the pane go where one click puts them.
+                Ui.Mouse("click", Ui.Center(other));
+                Ui.Key("c");
+                Assert.True(Ui.Until(() => typed.Text == "c"), typed.Text);
                 pane.DockType = DockType.Dockable;
                 Ui.Pump();
                 Assert.IsType<DockContainerControl>(pane.Parent);

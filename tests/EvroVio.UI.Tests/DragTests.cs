@@ -65,6 +65,10 @@ namespace EvroVio.UI.Tests
             using (Form form = Ui.ShowTwoPanes(out main, out moved, out target, 700, 500))
             {
                 CompactPosition before = moved.DockPosition;
+                TextBox pressed = new TextBox { Dock = DockStyle.Fill, Multiline = true };
+                RichTextBox typed = new RichTextBox { Dock = DockStyle.Fill };
+                moved.Controls.Add(pressed);
+                target.Controls.Add(typed);
                 System.Collections.Generic.List<Form> shown = new System.Collections.Generic.List<Form>();
                 foreach (Form open in Application.OpenForms)
                     if (open.Visible) shown.Add(open);
@@ -80,6 +84,14 @@ namespace EvroVio.UI.Tests
                 Assert.Equal(before, moved.DockPosition);
                 foreach (Form open in Application.OpenForms)
                     Assert.True(shown.Contains(open) || !open.Visible, open.GetType().Name + " still shown");
+
+                // The drag window takes no keys: they stay in the pane pressed on its heading, then go
+                // where one click puts them.
+                Ui.Key("d");
+                Assert.True(Ui.Until(() => pressed.Text == "d"), pressed.Text);
+                Ui.Mouse("click", center);
+                Ui.Key("e");
+                Assert.True(Ui.Until(() => typed.Text == "e"), typed.Text);
             }
         }
 

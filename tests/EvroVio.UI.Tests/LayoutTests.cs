@@ -105,9 +105,14 @@ namespace EvroVio.UI.Tests
         {
             DockMainContainerControl main;
             DockControl left, right;
+            using (new WindowManager())
             using (Form form = Ui.ShowTwoPanes(out main, out left, out right))
             {
                 CompactPosition position = left.DockPosition;
+                RichTextBox typed = new RichTextBox { Dock = DockStyle.Fill };
+                left.Controls.Add(new TextBox { Dock = DockStyle.Fill, Multiline = true });
+                right.Controls.Add(typed);
+                Ui.Mouse("click", Ui.Center(left));
 
                 left.DockType = DockType.AutoHide;
                 Ui.Pump();
@@ -115,6 +120,11 @@ namespace EvroVio.UI.Tests
                 Assert.False(left.Visible);
                 Assert.True(main.ClientRectangle.Width < 600);
                 Assert.InRange(Ui.ScreenBounds(main.TabView).Left - Ui.ScreenBounds(main).Left, 0, 10);
+                // The keys left in the pinned pane go where one click puts them (a TextBox takes them
+                // itself, a RichTextBox does not).
+                Ui.Mouse("click", Ui.Center(right));
+                Ui.Key("b");
+                Assert.True(Ui.Until(() => typed.Text == "b"), typed.Text);
 
                 left.DockType = DockType.Dockable;
                 Ui.Pump();
@@ -155,10 +165,19 @@ namespace EvroVio.UI.Tests
                 }
 
                 // After a click into the slid-out pane, one click into the other pane's content or
-                // heading makes that pane the active one, so the slide-out goes.
-                Rectangle heading = Ui.ScreenBounds(left);
-                foreach (Point into in new[] { Ui.Center(left), new Point(heading.Left + 20, heading.Top + left.HeadingSize / 2) })
+                // heading, or into a document beside the slide-out, makes that pane the active one, so
+                // the slide-out goes.
+                DockControl document = Ui.Pane("Document");
+                TextBox typed = new TextBox { Dock = DockStyle.Fill, Multiline = true };
+                document.Controls.Add(typed);
+                main.PutLeft(document);
+                document.DockType = DockType.TabbedDocument;
+                Ui.Pump();
+                Rectangle heading = Ui.ScreenBounds(left), page = Ui.ScreenBounds(document);
+                Point beside = new Point(page.Left + 10, page.Top + page.Height / 2);
+                foreach (Point into in new[] { Ui.Center(left), new Point(heading.Left + 20, heading.Top + left.HeadingSize / 2), beside })
                 {
+                    DockControl pane = (into == beside) ? document : left;
                     Ui.Mouse("", tab);
                     Ui.Until(slidOut);
                     Ui.Mouse("click", Ui.Center(right));
@@ -170,10 +189,13 @@ namespace EvroVio.UI.Tests
                     Assert.True(slidOut());
 
                     Ui.Mouse("click", into);
-                    Ui.Until(() => DockManager.Active.ActiveControl == left && !slideOut.Visible);
-                    Assert.Same(left, DockManager.Active.ActiveControl);
+                    Ui.Until(() => DockManager.Active.ActiveControl == pane && !slideOut.Visible);
+                    Assert.Same(pane, DockManager.Active.ActiveControl);
                     Assert.False(slideOut.Visible);
                 }
+                // The keys go into the document, also after the main form's activation.
+                Ui.Key("a");
+                Assert.True(Ui.Until(() => typed.Text == "a"), typed.Text);
             }
         }
 
