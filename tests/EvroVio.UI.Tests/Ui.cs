@@ -57,7 +57,8 @@ namespace EvroVio.UI.Tests
         }
     }
 
-    /// <summary>Counts the mouse moves, presses and releases and the key presses that reach the program's loop.</summary>
+    /// <summary>Counts the mouse moves, presses and releases and the key presses that reach the program's loop,
+    /// and notes the forms painted.</summary>
     sealed class InputTaken : IMessageFilter
     {
         public int Moves, Presses, Releases, Keys;
