@@ -1247,9 +1247,9 @@ namespace EvroVio.UI.Docking
             // were left in a pane that went to another form or bar, the pressed control takes them.
             if (contentPressed && !FindForm().ContainsFocus)
             {
-                Control pressed = this;
-                while (pressed.GetChildAtPoint(pressed.PointToClient(MousePosition)) != null)
-                    pressed = pressed.GetChildAtPoint(pressed.PointToClient(MousePosition));
+                Control pressed = this, child;
+                while ((child = pressed.GetChildAtPoint(pressed.PointToClient(MousePosition))) != null)
+                    pressed = child;
                 pressed.Focus();
             }
         }
