@@ -169,7 +169,8 @@ namespace EvroVio.UI.Tests
                 // before the buttons, found from the pixels, lands in the drawn left part of the
                 // farthest tab that starts in view and selects it.
                 Rectangle view = Ui.ScreenBounds(main.TabView);
-                int buttons = StripButton(main.TabView, ButtonType.ScrollUp).Left, foot = StripButton(main.TabView, ButtonType.ScrollUp).Bottom;
+                Rectangle scroll = StripButton(main.TabView, ButtonType.ScrollUp);
+                int buttons = scroll.Left, foot = scroll.Bottom;
                 int gaps = 0, gap = -2;
                 Ui.Until(() => (gaps = Gaps(view, buttons, foot, out gap)) > 1);
                 Ui.Mouse("click", new Point(view.Left + gap + 3, foot));

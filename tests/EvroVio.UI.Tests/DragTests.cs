@@ -69,9 +69,7 @@ namespace EvroVio.UI.Tests
                 RichTextBox typed = new RichTextBox { Dock = DockStyle.Fill };
                 moved.Controls.Add(pressed);
                 target.Controls.Add(typed);
-                System.Collections.Generic.List<Form> shown = new System.Collections.Generic.List<Form>();
-                foreach (Form open in Application.OpenForms)
-                    if (open.Visible) shown.Add(open);
+                System.Collections.Generic.List<Form> shown = Application.OpenForms.Cast<Form>().Where(open => open.Visible).ToList();
 
                 Point center = Ui.Center(target);
                 Func<int> guides = () => Application.OpenForms.Cast<Form>().Count(open => open.Visible && !shown.Contains(open));
