@@ -28,7 +28,7 @@ namespace EvroVio.UI
         {
             _Forms = new List<Form>(capacity);
             _UsableForms = new List<int>(capacity);
-            _MaxCapacity = 0;
+            _MaxCapacity = capacity;
         }
 
         #endregion

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 
@@ -6,7 +7,7 @@ namespace EvroVio.UI
     public sealed class MessageFilter : IMessageFilter
     {
         static private MessageFilter _MessageFilterHandler = null;
-        static private List<MessageFilter> _MessageFilters = null;
+        static private List<WeakReference> _MessageFilters = null;
 
         static private MessageFilter MessageFilterHandler
         {
@@ -15,7 +16,7 @@ namespace EvroVio.UI
                 if (_MessageFilterHandler == null)
                 {
                     _MessageFilterHandler = new MessageFilter(true);
-                    _MessageFilters = new List<MessageFilter>();
+                    _MessageFilters = new List<WeakReference>();
 
                     Application.AddMessageFilter(_MessageFilterHandler);
                 }
@@ -84,7 +85,11 @@ namespace EvroVio.UI
 
             if ((!_Handler) && (MessageFilterHandler != null))
             {
-                _MessageFilters.Add(this);                
+                // Held weakly, so a filter its owner dropped is finalized and taken out.
+                lock (_MessageFilters)
+                {
+                    _MessageFilters.Add(new WeakReference(this));
+                }
             }
         }
 
@@ -92,7 +97,10 @@ namespace EvroVio.UI
         {
             if (!_Handler)
             {
-                _MessageFilters.Remove(this);
+                lock (_MessageFilters)
+                {
+                    _MessageFilters.RemoveAll(r => !r.IsAlive);
+                }
             }
             else
             {
@@ -111,9 +119,21 @@ namespace EvroVio.UI
             }
             else
             {
-                foreach (MessageFilter mf in _MessageFilters.ToArray())
+                WeakReference[] filters;
+
+                lock (_MessageFilters)
                 {
-                    mf.PreFilterMessage(ref m);
+                    filters = _MessageFilters.ToArray();
+                }
+
+                foreach (WeakReference r in filters)
+                {
+                    MessageFilter mf = r.Target as MessageFilter;
+
+                    if (mf != null)
+                    {
+                        mf.PreFilterMessage(ref m);
+                    }
                 }
             }
 

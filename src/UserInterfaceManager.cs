@@ -32,6 +32,7 @@ namespace EvroVio.UI
         #region Static members
 
         private static UserInterfaceManager _Active;
+        private static UserInterfaceManager _DefaultActive;
         private static ColorTable _SystemColorTable;
         private static ThemeStyle _ThemeStyle;
         private static Image _EmptyBackgroundImage;
@@ -57,7 +58,7 @@ namespace EvroVio.UI
                 // static event in its constructor.
                 if (_Active == null)
                 {
-                    _Active = new UserInterfaceManager();
+                    _Active = _DefaultActive = new UserInterfaceManager();
                 }
 
                 return _Active;
@@ -65,10 +66,15 @@ namespace EvroVio.UI
             set
             {
                 // A null value is ignored, so Active can never be cleared back to lazy creation.
-                // The instance being replaced is not disposed and stays subscribed to the static
-                // event.
+                // A replaced instance that the class created itself is disposed; one the caller
+                // set is the caller's to dispose.
                 if ((value != null) && (value != _Active))
                 {
+                    if ((_Active != null) && (_Active == _DefaultActive))
+                    {
+                        _DefaultActive.Dispose();
+                    }
+
                     _Active = value;
                 }
             }
@@ -593,16 +599,18 @@ namespace EvroVio.UI
         {
             ThemeStyle themeStyle = GetCurrentThemeStyle();
 
-            // The theme style is stored and the default table rebuilt only while the active
-            // instance renders Themed. Under any other render style the static theme style keeps
-            // its earlier value, even when the Windows theme has changed.
-            if ((Active._RenderStyle == RenderStyle.Themed) && (themeStyle != _ThemeStyle))
+            // The theme style is always stored; the default table is rebuilt only while the active
+            // instance renders Themed, and a later switch to Themed rebuilds it from this style.
+            if (themeStyle != _ThemeStyle)
             {
                 _ThemeStyle = themeStyle;
                 // Passing the field by reference lets InitDefaultColorTable assign the active
                 // instance's default table directly. Other instances keep whatever table they
                 // already hold.
-                Active.InitDefaultColorTable(ref Active._DefaultColorTable);
+                if (Active._RenderStyle == RenderStyle.Themed)
+                {
+                    Active.InitDefaultColorTable(ref Active._DefaultColorTable);
+                }
             }
 
             // This event is raised on every refresh, whether or not the theme style changed, so

@@ -101,6 +101,7 @@ namespace EvroVio.UI.Design
                         catch
                         {
                             transaction.Cancel();
+                            throw;
                         }
                     }
                     finally
@@ -140,6 +141,7 @@ namespace EvroVio.UI.Design
                         catch
                         {
                             transaction.Cancel();
+                            throw;
                         }
                     }
                     finally
@@ -179,6 +181,7 @@ namespace EvroVio.UI.Design
                         catch
                         {
                             transaction.Cancel();
+                            throw;
                         }
                     }
                     finally
@@ -218,6 +221,7 @@ namespace EvroVio.UI.Design
                         catch
                         {
                             transaction.Cancel();
+                            throw;
                         }
                     }
                     finally
@@ -283,8 +287,15 @@ namespace EvroVio.UI.Design
             ISelectionService ss = GetService(typeof(ISelectionService)) as ISelectionService;
             IComponentChangeService cs = GetService(typeof(IComponentChangeService)) as IComponentChangeService;
 
-            ss.SelectionChanged -= new EventHandler(OnSelectionChanged);
-            cs.ComponentRemoving -= new ComponentEventHandler(OnComponentRemoving);
+            if (ss != null)
+            {
+                ss.SelectionChanged -= new EventHandler(OnSelectionChanged);
+            }
+
+            if (cs != null)
+            {
+                cs.ComponentRemoving -= new ComponentEventHandler(OnComponentRemoving);
+            }
 
             base.Dispose(disposing);
         }

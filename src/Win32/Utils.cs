@@ -18,14 +18,20 @@ namespace EvroVio.UI.Win32
 
         static public Image CaptureControl(Control c, Rectangle rect)
         {
+            Bitmap bmp = null;
+
             try
             {
-                Bitmap bmp = new Bitmap(rect.Width, rect.Height);
+                bmp = new Bitmap(rect.Width, rect.Height);
                 c.DrawToBitmap(bmp, rect);
                 return bmp;
             }
             catch
             {
+                if (bmp != null)
+                {
+                    bmp.Dispose();
+                }
             }
 
             Form form;
@@ -71,6 +77,8 @@ namespace EvroVio.UI.Win32
 
                 source.ReleaseHdc(srcDC);
                 g.ReleaseHdc(dstDC);
+                source.Dispose();
+                g.Dispose();
 
                 return img;
             }

@@ -421,7 +421,7 @@ namespace EvroVio.UI.Tests
         }
 
         [Fact]
-        public void AFilterMadeWhileFilteringDoesNotStopTheLoop()
+        public void AFilterMadeWhileFilteringDoesNotStopTheLoopAndADroppedFilterIsFreed()
         {
             DockMainContainerControl main;
             using (Form form = Ui.ShowContainer(out main))
@@ -433,6 +433,18 @@ namespace EvroVio.UI.Tests
                 Assert.True(Ui.Until(() => target.Made > 1));
                 filter.Active = false;
             }
+
+            WeakReference dropped = MakeAFilterAndDropIt();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.False(dropped.IsAlive);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        static WeakReference MakeAFilterAndDropIt()
+        {
+            return new WeakReference(new MessageFilter(0x0200, new MakesAFilter()));
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using System.Xml;
@@ -82,6 +83,16 @@ namespace EvroVio.UI.Tests
                     new XmlDocument().Load(file);
                 else
                     Assert.Throws<XmlException>(() => new XmlDocument().Load(file));
+
+                // Loading into a store that holds the same ids takes the file's values.
+                store.PackData("int", 7);
+                store.LoadFrom(file, false);
+                Assert.Equal(42, store.UnpackData("int"));
+
+                // A framework type outside the plain values and collections is not built from a file.
+                store.PackData("builder", new StringBuilder("text"));
+                store.Save();
+                Assert.Throws<SerializationException>(() => new PersistDataManager(file, true));
             }
             finally
             {

@@ -66,6 +66,53 @@ namespace EvroVio.Base
             }
         }
         
+        /// <summary>
+        /// Lets a data file name only strings, objects, structs (plain values and enums too), arrays,
+        /// the generic collections, drawing types and the application's own types (outside the
+        /// global assembly cache): no other framework type is built from a file.
+        /// </summary>
+        private class PersistBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type t = Type.GetType(typeName + ", " + assemblyName, true);
+
+                if (!Allowed(t))
+                {
+                    throw new SerializationException("Type " + t.AssemblyQualifiedName + " may not be read from a data file.");
+                }
+
+                return t;
+            }
+
+            private static bool Allowed(Type t)
+            {
+                if (t.IsArray)
+                {
+                    return Allowed(t.GetElementType());
+                }
+
+                if (t.IsGenericType)
+                {
+                    foreach (Type a in t.GetGenericArguments())
+                    {
+                        if (!Allowed(a))
+                        {
+                            return false;
+                        }
+                    }
+                }
+
+                if (t.Assembly == typeof(object).Assembly)
+                {
+                    // Mono loads mscorlib from outside the cache.
+                    return t.IsValueType || (t == typeof(string)) || (t == typeof(object)) || (t.Namespace == "System.Collections.Generic");
+                }
+
+                return t.IsValueType || (t.Assembly == typeof(System.Drawing.Font).Assembly) || !t.Assembly.GlobalAssemblyCache;
+            }
+        }
+
         private string _FileName;
         private PersistDataFormat _Format;
         private SurrogateSelector _Selector;
@@ -183,8 +230,6 @@ namespace EvroVio.Base
 
             if (data == null)
             {
-                unpackAll = true;
-
                 if (_Data.Data.ContainsKey(id))
                 {
                     data = _Data.Data[id];
@@ -328,7 +373,17 @@ namespace EvroVio.Base
                 {
                     FileStream fs = File.OpenRead(fileName);
                     formatter.SurrogateSelector = _Selector;
-                    object o = formatter.Deserialize(fs);
+                    formatter.Binder = new PersistBinder();
+                    object o;
+
+                    try
+                    {
+                        o = formatter.Deserialize(fs);
+                    }
+                    finally
+                    {
+                        fs.Close();
+                    }
 
                     if ((o != null) && (o is PersistData))
                     {
@@ -347,17 +402,15 @@ namespace EvroVio.Base
 
                             foreach (string key in data_main.Keys)
                             {
-                                d_main.Add(key, data_main[key]);
+                                d_main[key] = data_main[key];
                             }
 
                             foreach (string key in data_props.Keys)
                             {
-                                d_props.Add(key, data_props[key]);
+                                d_props[key] = data_props[key];
                             }
                         }
                     }
-
-                    fs.Close();
                 }
             }
         }
@@ -373,12 +426,12 @@ namespace EvroVio.Base
 
             if (formatter != null)
             {
-                FileStream fs = File.Open(fileName, FileMode.Create);
+                MemoryStream ms = new MemoryStream();
                 formatter.SurrogateSelector = _Selector;
 
-                formatter.Serialize(fs, _Data);
-                fs.Flush();
-                fs.Close();
+                // The file is written only once the whole store has serialized.
+                formatter.Serialize(ms, _Data);
+                File.WriteAllBytes(fileName, ms.ToArray());
             }
         }
 
