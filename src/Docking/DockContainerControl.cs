@@ -237,7 +237,7 @@ namespace EvroVio.UI.Docking {
             // SWP_FRAMECHANGED with no move or size makes Windows send WM_NCCALCSIZE again. That
             // happens on every list change, so the non-client strips grow or shrink as a bar gains
             // its first visible tab or loses its last one.
-            const uint flags = User32.SWP_FRAMECHANGED | User32.SWP_NOMOVE | User32.SWP_NOSIZE;
+            const uint flags = User32.SWP_FRAMECHANGED | User32.SWP_NOMOVE | User32.SWP_NOSIZE | User32.SWP_NOZORDER;
             User32.SetWindowPos(Handle, IntPtr.Zero, 0, 0, 0, 0, flags);
         }
 
@@ -903,10 +903,12 @@ namespace EvroVio.UI.Docking {
                                     }
                                 }
 
+                                g.Dispose();
                                 return tab;
                             }
                             tabRect.X += tabRect.Width;
                         }
+                        g.Dispose();
                     }
                 }
             }

@@ -1301,6 +1301,7 @@ namespace EvroVio.UI.Docking
                         }
 
                         dr.DrawCaption(g, this, head, rct, captionFormat);
+                        captionFormat.Dispose();
                     }
                 }
 
@@ -1418,13 +1419,13 @@ namespace EvroVio.UI.Docking
                 }
 
                 // Bottom and right move the rect back instead of shrinking it. Example: Height
-                // 100, BorderSize 1, rect Y 80 Height 25 gives Bottom 105; pt.Y -= 99 - 105, so Y
+                // 100, BorderSize 1, rect Y 80 Height 25 gives Bottom 105; pt.Y += 99 - 105, so Y
                 // becomes 74 and Bottom 99.
                 if (rect.Bottom > Height - _BorderSize)
                 {
                     // pt still carries any X or Y set by the earlier sides, so assigning Location
                     // here keeps those shifts.
-                    pt.Y -= (Height - _BorderSize) - rect.Bottom;
+                    pt.Y += (Height - _BorderSize) - rect.Bottom;
                     rect.Location = pt;
                 }
             }
@@ -1442,7 +1443,7 @@ namespace EvroVio.UI.Docking
 
                 if (rect.Right > Width - _BorderSize)
                 {
-                    pt.X -= (Width - _BorderSize) - rect.Right;
+                    pt.X += (Width - _BorderSize) - rect.Right;
                     rect.Location = pt;
                 }
             }

@@ -865,7 +865,7 @@ namespace EvroVio.UI.Docking
 						// Dropping onto itself is allowed only when its tab container holds other
 						// visible tabs and the drop is to a side, so dropping a lone tab in the
 						// centre does nothing.
-						if ((hover != fixControl) || ((tab.Container.VisibleTabCount > 1) && (area != DockSelectorArea.Center)))
+						if ((hover != fixControl) || ((tab.Container != null) && (tab.Container.VisibleTabCount > 1) && (area != DockSelectorArea.Center)))
 						{
 							switch (area)
 							{

@@ -456,9 +456,9 @@ namespace EvroVio.UI.Docking {
 			//Span the container
 			int index = -1; //outer index
 			int c = TabCount;
-			// c2 counts the visible tabs seen so far, so when it reaches the requested visible
-			// index, newIndex takes the matching position in the full list.
-			for(int i = 0, c2 = -1; i < c; i++) {
+			// c2 counts the visible tabs seen so far, so at the visible tab with the requested
+			// visible index, newIndex takes the matching position in the full list.
+			for(int i = 0, c2 = -1, visibleIndex = newIndex; i < c; i++) {
 				ITab tab2 = _Contents[i];
 
 				if(tab2.Visible) {
@@ -469,7 +469,7 @@ namespace EvroVio.UI.Docking {
 					index = i;
 				}
 
-				if(c2 == newIndex) {
+				if(tab2.Visible && c2 == visibleIndex) {
 					newIndex = i;
 				}
 			}

@@ -393,6 +393,24 @@ namespace EvroVio.UI.Tests
         }
 
         [Fact]
+        public void TabsMoveAmongTheVisibleOnesAndTheLastSelectedComesBack()
+        {
+            TabContainer tabs = new TabContainer();
+            TabView hidden = new TabView("Hidden"), a = new TabView("A"), b = new TabView("B"), c = new TabView("C");
+            foreach (TabView tab in new[] { hidden, a, b, c })
+                tabs.AddTab(tab);
+            hidden.Visible = false;
+
+            Assert.True(tabs.MoveTabVisible(c, 0));
+            Assert.Equal(new ITab[] { hidden, c, a, b }, new ITab[] { tabs[0], tabs[1], tabs[2], tabs[3] });
+
+            tabs.SelectedTab = c;
+            tabs.SelectedTab = a;
+            tabs.SelectNearestTab(null);
+            Assert.Same(c, tabs.SelectedTab);
+        }
+
+        [Fact]
         public void TheFormPoolReusesAndReleasesForms()
         {
             using (FormFactory factory = new FormFactory { MaxCapacity = 1 })

@@ -30,6 +30,15 @@ namespace EvroVio.UI.Tests
             Assert.Equal("0, -1", converter.ConvertToInvariantString(CompactPosition.Self));
         }
 
+        [Fact]
+        public void ARectangleOverAPaneBorderIsMovedBackInside()
+        {
+            using (DockControl pane = new DockControl { Width = 100, Height = 100, BorderSize = 1 })
+            {
+                Assert.Equal(new System.Drawing.Rectangle(74, 74, 25, 25), pane.AdjustRectNoBorder(new System.Drawing.Rectangle(80, 80, 25, 25), BorderSide.Bottom | BorderSide.Right));
+            }
+        }
+
         [Theory]
         [InlineData("AddLeftPanel", "Left")]
         [InlineData("AddRightPanel", "Right")]
