@@ -157,6 +157,7 @@ namespace EvroVio.UI.Tests
                     Ui.Mouse("", tab);
                     Assert.True(Ui.Until(slidOut));
                     Form slideOut = right.FindForm();
+                    Assert.True(client.Contains(slideOut.Bounds), client + " " + slideOut.Bounds);
                     // A focus wrongly given to the shown window comes from the window manager after it.
                     Ui.Pump(500);
                     Assert.Same(left, DockManager.Active.ActiveControl);
