@@ -331,14 +331,21 @@ namespace EvroVio.UI.Docking
 			if (_SelectorFarRegion == null || _SelectorFarBounds != bounds)
 			{
 				_SelectorFarBounds = bounds;
+				// The region of the old bounds is replaced on the far form by the caller, Display.
+				if (_SelectorFarRegion != null)
+					_SelectorFarRegion.Dispose();
 				_SelectorFarRegion = new Region();
 				// A new Region() is infinite, so it must be emptied first, otherwise the unions
 				// would not limit it.
 				_SelectorFarRegion.MakeEmpty();
-				_SelectorFarRegion.Union( GetSelectorAreaPath( bounds, DockSelectorArea.FarLeft ) );
-				_SelectorFarRegion.Union( GetSelectorAreaPath( bounds, DockSelectorArea.FarTop ) );
-				_SelectorFarRegion.Union( GetSelectorAreaPath( bounds, DockSelectorArea.FarRight ) );
-				_SelectorFarRegion.Union( GetSelectorAreaPath( bounds, DockSelectorArea.FarBottom ) );
+				using ( GraphicsPath path = GetSelectorAreaPath( bounds, DockSelectorArea.FarLeft ) )
+					_SelectorFarRegion.Union( path );
+				using ( GraphicsPath path = GetSelectorAreaPath( bounds, DockSelectorArea.FarTop ) )
+					_SelectorFarRegion.Union( path );
+				using ( GraphicsPath path = GetSelectorAreaPath( bounds, DockSelectorArea.FarRight ) )
+					_SelectorFarRegion.Union( path );
+				using ( GraphicsPath path = GetSelectorAreaPath( bounds, DockSelectorArea.FarBottom ) )
+					_SelectorFarRegion.Union( path );
 			}
 
 			return _SelectorFarRegion;
@@ -438,10 +445,15 @@ namespace EvroVio.UI.Docking
 			if ( _SelectorFarRegion != null )
 			{
 				Rectangle bounds = this.ScreenFarBounds;
-				Rectangle leftRect = Rectangle.Ceiling( GetSelectorAreaPath( bounds, DockSelectorArea.FarLeft ).GetBounds() );
-				Rectangle topRect = Rectangle.Ceiling( GetSelectorAreaPath( bounds, DockSelectorArea.FarTop ).GetBounds() );
-				Rectangle rightRect = Rectangle.Ceiling( GetSelectorAreaPath( bounds, DockSelectorArea.FarRight ).GetBounds() );
-				Rectangle bitRect = Rectangle.Ceiling( GetSelectorAreaPath( bounds, DockSelectorArea.FarBottom ).GetBounds() );
+				Rectangle leftRect, topRect, rightRect, bitRect;
+				using ( GraphicsPath path = GetSelectorAreaPath( bounds, DockSelectorArea.FarLeft ) )
+					leftRect = Rectangle.Ceiling( path.GetBounds() );
+				using ( GraphicsPath path = GetSelectorAreaPath( bounds, DockSelectorArea.FarTop ) )
+					topRect = Rectangle.Ceiling( path.GetBounds() );
+				using ( GraphicsPath path = GetSelectorAreaPath( bounds, DockSelectorArea.FarRight ) )
+					rightRect = Rectangle.Ceiling( path.GetBounds() );
+				using ( GraphicsPath path = GetSelectorAreaPath( bounds, DockSelectorArea.FarBottom ) )
+					bitRect = Rectangle.Ceiling( path.GetBounds() );
 				Rectangle currentRect = Rectangle.Empty;
 
 				g.CompositingQuality = CompositingQuality.HighQuality;
@@ -556,6 +568,10 @@ namespace EvroVio.UI.Docking
 				newArea = DockSelectorArea.FarBottom;
 			}
 
+			leftPath.Dispose();
+			topPath.Dispose();
+			rightPath.Dispose();
+			bitPath.Dispose();
 			this.SelectorArea = newArea;
 		}
 

@@ -226,6 +226,7 @@ namespace EvroVio.UI.Docking
                         }
                         break;
                 }
+                Brush created = null;
                 if (brush == null)
                 {
                     // Black is the last fallback, used when the text and background colours are
@@ -236,12 +237,14 @@ namespace EvroVio.UI.Docking
                     }
                     else
                     {
-                        // This brush is created here and is not disposed in this method.
-                        brush = new SolidBrush(color);
+                        // This brush is created here and disposed once the caption is drawn.
+                        brush = created = new SolidBrush(color);
                     }
                 }
 
                 g.DrawString(caption, font, brush, proposedRectangle, stringFormat);
+                if (created != null)
+                    created.Dispose();
             }
         }
 
@@ -446,6 +449,7 @@ namespace EvroVio.UI.Docking
                                 new PointF(buttonRectangle.Left + buttonRectangle.Width / 2,
                                buttonRectangle.Top + buttonRectangle.Height / 2));
                             p.Transform(m);
+                            m.Dispose();
                         }
                         g.DrawPath(pen, p);
                     }
@@ -509,6 +513,7 @@ namespace EvroVio.UI.Docking
                             new PointF(buttonRectangle.Left + buttonRectangle.Width / 2,
                                        buttonRectangle.Top + buttonRectangle.Height / 2));
                         m.TransformPoints(points);
+                        m.Dispose();
                     }
                     else if (buttonType == ButtonType.ScrollUp)
                     {
@@ -519,6 +524,7 @@ namespace EvroVio.UI.Docking
                         m.RotateAt(90, new PointF(buttonRectangle.Left + buttonRectangle.Width / 2,
                                        buttonRectangle.Top + buttonRectangle.Height / 2));
                         m.TransformPoints(points);
+                        m.Dispose();
                     }
                     // The arrow is filled with the pen's brush, so it takes the same contrast
                     // colour as the other glyphs.
@@ -792,18 +798,21 @@ namespace EvroVio.UI.Docking
                     }
                     // Leaves the Graphics clipped to the document tab outline, so content drawn
                     // after this stays inside the tab.
-                    g.Clip = new Region(p);
+                    using (Region clip = new Region(p))
+                        g.Clip = clip;
                     break;
                 case TabType.Button:
                 case TabType.Square:
                 default:
                     return;
             }
+            p.Dispose();
         }
 
         public virtual void DrawTabContent(Graphics g, ITab tab, int colPosition, Rectangle tabRect, Rectangle tabsRect, TabType selectorType, WindowStatus status,
             Font textFont, StringFormat stringFormat)
         {
+            Font bold = null;
             Image icon = tab.Icon;
             string title = tab.Title;
 
@@ -837,7 +846,7 @@ namespace EvroVio.UI.Docking
                 {
                     // Document tabs show the selected tab in bold. MeasureTabContent always
                     // measures in bold, so the width does not change when the tab is selected.
-                    textFont = new Font(textFont, FontStyle.Bold);
+                    textFont = bold = new Font(textFont, FontStyle.Bold);
                 }
             }
 
@@ -889,6 +898,8 @@ namespace EvroVio.UI.Docking
                         break;
                 }
             }
+            if (bold != null)
+                bold.Dispose();
         }
 
         public virtual SizeF MeasureCaption(Graphics g, IDockControl c, Rectangle headingRect, Rectangle proposedRectangle, StringFormat stringFormat)
@@ -952,6 +963,8 @@ namespace EvroVio.UI.Docking
                             iconHeight = textSize.Height;
                         }
                     }
+                    if (selectorType == TabType.Document)
+                        textFont.Dispose();
                     height += iconHeight;
                     break;
                 default:
@@ -1035,7 +1048,7 @@ namespace EvroVio.UI.Docking
         protected virtual Pen GetBorderPen(RenderStyle style, TabType selectorType, WindowStatus status)
         {
             ColorTable colorTable = ColorTable;
-            Pen p = (Pen)SystemPens.GrayText.Clone();
+            Pen p = null;
             switch (selectorType)
             {
                 case TabType.Document:
@@ -1074,7 +1087,7 @@ namespace EvroVio.UI.Docking
                     }
                     break;
             }
-            return p;
+            return p ?? (Pen)SystemPens.GrayText.Clone();
         }
 
         /// <summary>

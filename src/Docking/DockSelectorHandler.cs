@@ -178,8 +178,10 @@ namespace EvroVio.UI.Docking
 			{
 				base.OnMouseMove(e);
 				// The pointer now: under Mono this message can still carry the previous position,
-				// relative to the previous window.
-				OnDragOverSelector(MousePosition);
+				// relative to the previous window. Mono also sends it outside the indicator shape,
+				// where the window is transparent (WM_NCHITTEST) and the area is another window's.
+				if (Region.IsVisible(PointToClient(MousePosition)))
+					OnDragOverSelector(MousePosition);
 			}
 			protected override void OnDragOver(DragEventArgs e)
 			{
@@ -293,7 +295,9 @@ namespace EvroVio.UI.Docking
 					// Centres the indicator inside the target bounds. With 200x100 bounds and an
 					// 88x88 shape, dw=112 and dh=12, so Inflate(-56,-6) leaves an 88x88 rectangle
 					// offset 56,6.
-					Rectangle r0 = Rectangle.Ceiling(selReg.GetBounds(this._SelectorForm.CreateGraphics()));
+					Rectangle r0;
+					using (Graphics g = this._SelectorForm.CreateGraphics())
+						r0 = Rectangle.Ceiling(selReg.GetBounds(g));
 					Rectangle r1 = this._ScreenBounds;
 					int dw = r1.Width - r0.Width;
 					int dh = r1.Height - r0.Height;
@@ -342,7 +346,9 @@ namespace EvroVio.UI.Docking
 				Region selReg = GetSelectorFarRegion();
 				if (selReg != null)
 				{
-					Rectangle r0 = Rectangle.Ceiling(selReg.GetBounds(this._SelectorFarForm.CreateGraphics()));
+					Rectangle r0;
+					using (Graphics g = this._SelectorFarForm.CreateGraphics())
+						r0 = Rectangle.Ceiling(selReg.GetBounds(g));
 					Rectangle r1 = this._ScreenFarBounds;
 					int dw = r1.Width - r0.Width;
 					int dh = r1.Height - r0.Height;
@@ -500,8 +506,11 @@ namespace EvroVio.UI.Docking
 			r = new Region(r0);
 			if (r != this._SelectorFormBack.Region)
 			{
+				Region replaced = this._SelectorFormBack.Region;
 				this._SelectorFormBack.Region = r;
 				this._SelectorFormBack.Update();
+				if (replaced != null)
+					replaced.Dispose();
 			}
 			// Repaints the indicators so the subclass can redraw them for the new area.
 			this._SelectorForm.Invalidate();
@@ -509,8 +518,11 @@ namespace EvroVio.UI.Docking
 			r = new Region(r1);
 			if (r != this._SelectorFarFormBack.Region)
 			{
+				Region replaced = this._SelectorFarFormBack.Region;
 				this._SelectorFarFormBack.Region = r;
 				this._SelectorFarFormBack.Update();
+				if (replaced != null)
+					replaced.Dispose();
 			}
 			this._SelectorFarForm.Invalidate();
 		}

@@ -921,8 +921,8 @@ namespace EvroVio.UI.Docking
                             // Each tab after the first is pulled left by its height minus 5. The
                             // clip then starts after the pulled-in part, so the previous tab's
                             // visible right edge is not painted over. The selected tab keeps its
-                            // full clip.
-                            if (_IsOverlapping && i > 0) {
+                            // full clip, and its pull was made on the normal pass.
+                            if (_IsOverlapping && i > 0 && i < tabCount) {
                                 overlapAmount = d.Height - 5;
                                 d.X -= overlapAmount;
 
@@ -932,7 +932,8 @@ namespace EvroVio.UI.Docking
                             }
 
                             // reduce the size of the clip area so we can only draw within these bounds, slightly larger than our tab (GDI+ can be a bit slack sometimes)
-                            g.Clip = new Region(new Rectangle(d.X + overlapAmount + 1, d.Y - 2, d.Width - overlapAmount + 1, d.Height + 4));
+                            using (Region clip = new Region(new Rectangle(d.X + overlapAmount + 1, d.Y - 2, d.Width - overlapAmount + 1, d.Height + 4)))
+                                g.Clip = clip;
                             g.ExcludeClip(buttons);
                             container2 = g.BeginContainer();
                             {
@@ -955,14 +956,21 @@ namespace EvroVio.UI.Docking
                                     // Graphics.Clip returns a new Region, so the stored entry is
                                     // not altered by later clip changes. Each repaint replaces a
                                     // tab's entry, and tabs not painted yet have none.
-                                    Region visibleRegion = g.Clip;
+                                    Region visibleRegion = g.Clip, replaced;
+                                    if (_TabRegions.TryGetValue(currentTab, out replaced))
+                                        replaced.Dispose();
                                     _TabRegions[currentTab] = visibleRegion;
                                 }
                             }
                             g.EndContainer(container2);
                         }
-                        else
+                        else {
+                            // The selected tab is pulled left as hit-testing does, and so are
+                            // the tabs after it.
+                            if (_IsOverlapping && i > 0)
+                                d.X -= d.Height - 5;
                             currentRect = d;
+                        }
 
                         // The next tab starts at this tab's measured right edge; overlap is then
                         // subtracted from that start.
@@ -970,6 +978,8 @@ namespace EvroVio.UI.Docking
                     }
 
                     g.EndContainer(container);
+                    format.Dispose();
+                    tabTransform.Dispose();
                 }
             }
         }
@@ -1223,6 +1233,9 @@ namespace EvroVio.UI.Docking
                     }
 
                     g.EndContainer(container);
+                    g.Dispose();
+                    format.Dispose();
+                    tabTransform.Dispose();
 
                     // return the tab that was hit, if any
                     if (tabRet == null && selTab != null) {
@@ -1394,6 +1407,8 @@ namespace EvroVio.UI.Docking
                 ctMenu.ItemClicked -= tabMenu_ItemClicked;
                 ctMenu.Closing -= tabMenu_Closing;
                 ctMenu.Closed -= tabMenu_Closed;
+                // Let go once the close has finished.
+                BeginInvoke(new MethodInvoker(ctMenu.Dispose));
 
                 // make sure the correct button state is set (may have clicked the TabList and the mouse is now somewhere else meaning the hover state needs reset
                 UpdateStatus();
@@ -1630,6 +1645,10 @@ namespace EvroVio.UI.Docking
         /// </summary>
         /// <param name="oldSel">the old selected window (or null if brought in through scrolling we need to hide - if you add a scroll bar you should record the old</param>
         private void UpdateSelectionStatus(ITab oldSel) {
+            // The container has hidden the old page; one whose tab has left it is let go too.
+            if (oldSel != null && oldSel.Page is Control && ((Control)oldSel.Page).Parent == this && oldSel.Container != _TabContainer) {
+                this.Controls.Remove((Control)oldSel.Page);
+            }
             if (this.SelectedTab != null) {
                 ITabPage page = this.SelectedTab.Page;
                 if (page != null) {

@@ -389,6 +389,7 @@ namespace EvroVio.UI.Tests
                 Assert.True(main.RemoveTab(wrapped));
                 Ui.Pump();
                 Assert.DoesNotContain(wrapped, main.TabView.Tabs);
+                Assert.False(main.TabView.Contains(text));
             }
         }
 
