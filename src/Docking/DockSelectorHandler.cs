@@ -85,9 +85,9 @@ namespace EvroVio.UI.Docking
 			{
 				// The highlight window always reports HTTRANSPARENT, so it never takes pointer or
 				// drop input away from the windows under it.
-				if (m.Msg == 0x0084) // WM_NCHITTEST
+				if (m.Msg == Win32.User32.WM_NCHITTEST)
 				{
-					m.Result = new IntPtr(-1);
+					m.Result = new IntPtr(Win32.User32.HTTRANSPARENT);
 					return;
 				}
 				base.WndProc(ref m);
@@ -156,7 +156,7 @@ namespace EvroVio.UI.Docking
 			}
 			protected override void WndProc(ref Message m)
 			{
-				if (m.Msg == 0x0084) // WM_NCHITTEST
+				if (m.Msg == Win32.User32.WM_NCHITTEST)
 				{
 					// WM_NCHITTEST packs the screen X into the low word and Y into the high word.
 					// Casting each to short keeps negative coordinates on monitors left of or
@@ -168,7 +168,7 @@ namespace EvroVio.UI.Docking
 					// drag events arrive here.
 					if (!Region.IsVisible(PointToClient(cPos)))
 					{
-						m.Result = new IntPtr(-1);
+						m.Result = new IntPtr(Win32.User32.HTTRANSPARENT);
 						return;
 					}
 				}

@@ -88,12 +88,12 @@ namespace EvroVio.UI.Win32
 
         static public void SuppressDrawing(Control c)
         {
-            User32.SendMessage(c.Handle, (uint)User32.WM_SETREDRAW, new IntPtr(0), IntPtr.Zero);
+            User32.SendMessage(c.Handle, User32.WM_SETREDRAW, new IntPtr(0), IntPtr.Zero);
         }
 
         static public void ResumeDrawing(Control c)
         {
-            User32.SendMessage(c.Handle, (uint)User32.WM_SETREDRAW, new IntPtr(1), IntPtr.Zero);
+            User32.SendMessage(c.Handle, User32.WM_SETREDRAW, new IntPtr(1), IntPtr.Zero);
             c.Refresh();
             c.Invalidate();
         }
