@@ -420,7 +420,7 @@ namespace EvroVio.UI.Docking
 				}
 
 				Image image = Resources.DockSel;
-				g.DrawImage( image, 0f, 0f, (float)image.Width, (float)image.Height );
+				g.DrawImage( image, 0f, 0f, image.Width, image.Height );
 
 				if ( points != null )
 				{

@@ -346,7 +346,7 @@ namespace EvroVio.UI.Docking
 			if (contentArea != Rectangle.Empty)
 			{
 				int oldHeight = contentArea.Height;
-				int height = (int)(oldHeight - 23);
+				int height = oldHeight - 23;
 				contentArea.Height = 23;
 				contentArea.Y += height;
 			}

@@ -348,8 +348,7 @@ namespace EvroVio.UI.Docking
 
                 // The save and restore keep the anti-aliasing switch from leaking into later
                 // drawing on the same Graphics.
-                GraphicsState gs = null;
-                gs = g.Save();
+                GraphicsState gs = g.Save();
                 // The glyph colour is chosen against the button background: near-black on light
                 // colours (brightness over 0.5) and near-white on dark ones.
                 using (Pen p = (f > 0.5f) ? new Pen(Color.FromArgb(10, 10, 10)) : new Pen(Color.FromArgb(245, 245, 245)))
@@ -1114,7 +1113,7 @@ namespace EvroVio.UI.Docking
             }
             else if (sat == 0.0f)
             {
-                r = g = b = (double)lum;
+                r = g = b = lum;
             }
             else
             {

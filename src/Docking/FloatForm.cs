@@ -259,10 +259,10 @@ namespace EvroVio.UI.Docking
 						{
 							// Floating forms reserve BorderSize / 2 = 2 pixels on every side, e.g.
 							// a 200x100 window leaves a 196x96 client area.
-							rc.left = (int)(rc.left + BorderSize / 2);
-							rc.right = (int)(rc.right - BorderSize / 2);
-							rc.bottom = (int)(rc.bottom - BorderSize / 2);
-							rc.top = (int)(rc.top + BorderSize / 2);
+							rc.left = rc.left + BorderSize / 2;
+							rc.right = rc.right - BorderSize / 2;
+							rc.bottom = rc.bottom - BorderSize / 2;
+							rc.top = rc.top + BorderSize / 2;
 							break;
 						}
 						case DockType.Dockable:
@@ -288,22 +288,22 @@ namespace EvroVio.UI.Docking
 										if (tabContainer == dockContainer.AutoHideTop)
 										{
 											_AutoHideArea = AutoHideArea.Top;
-											rc.bottom = (int)(rc.bottom - BorderSize / 2);
+											rc.bottom = rc.bottom - BorderSize / 2;
 										}
 										else if (tabContainer == dockContainer.AutoHideLeft)
 										{
 											_AutoHideArea = AutoHideArea.Left;
-											rc.right = (int)(rc.right - BorderSize / 2);
+											rc.right = rc.right - BorderSize / 2;
 										}
 										else if (tabContainer == dockContainer.AutoHideBottom)
 										{
 											_AutoHideArea = AutoHideArea.Bottom;
-											rc.top = (int)(rc.top + BorderSize / 2);
+											rc.top = rc.top + BorderSize / 2;
 										}
 										else if (tabContainer == dockContainer.AutoHideRight)
 										{
 											_AutoHideArea = AutoHideArea.Right;
-											rc.left = (int)(rc.left + BorderSize / 2);
+											rc.left = rc.left + BorderSize / 2;
 										}
 									}
 								}

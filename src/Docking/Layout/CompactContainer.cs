@@ -528,14 +528,14 @@ namespace EvroVio.UI.Docking.Layout
                                         // The leftover is split in proportion to the optimal
                                         // sizes. Example: opt 100 and 300, available 40 gives 10
                                         // and 30. With both zero it is split evenly.
-                                        percentage = (double)((double)opt1 / (double)((double)opt1 + (double)opt2));
+                                        percentage = (double)opt1 / (opt1 + opt2);
                                         if (percentage > -0.0001 && percentage < 0.0001)
                                             percentage = 0.0;
                                     }
-                                    int newAvailable1 = (int)(((double)available) * percentage);
+                                    int newAvailable1 = (int)(available * percentage);
                                     // The second side takes the remainder, so truncation never
                                     // loses a pixel.
-                                    int newAvailable2 = (int)(((double)available) - ((double)newAvailable1));
+                                    int newAvailable2 = available - newAvailable1;
                                     size1 += newAvailable1;
                                     size2 += newAvailable2;
                                     // Only one side is pushed back to its minimum; the other gives
