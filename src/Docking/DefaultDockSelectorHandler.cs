@@ -142,7 +142,7 @@ namespace EvroVio.UI.Docking
 		/// 90, 180 and 270 degrees about the centre cell. For example, with w=24 and m=6, cellDif
 		/// is 30, the offset of the centre cell.
 		/// </summary>
-		private static void CalculatePaths2(int w, int h, int m, int b)
+		private static void CalculatePathsByRotation(int w, int h, int m, int b)
 		{
 			Matrix matrix = new Matrix();
 

@@ -1109,18 +1109,18 @@ namespace EvroVio.UI.Docking {
                             // line is at 10 and the result is shifted by one more pixel. Only
                             // backgrounds use this mirror; the text is drawn unmirrored.
                             int moveY = drawArea.Top + drawArea.Height / 2;
-                            int euroY = drawArea.Height % 2;
+                            int oddY = drawArea.Height % 2;
                             m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, 1.0f, 0.0f, moveY));
                             m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, -1.0f, 0.0f, 0.0f));
-                            m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, 1.0f, 0.0f, -moveY - euroY));
+                            m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, 1.0f, 0.0f, -moveY - oddY));
                             break;
 
                         case AutoHideArea.Bottom:
-                            int moveX = drawArea.Top + drawArea.Height / 2;
-                            int euroX = drawArea.Height % 2;
-                            m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, 1.0f, 0.0f, moveX));
+                            int bottomMoveY = drawArea.Top + drawArea.Height / 2;
+                            int bottomOddY = drawArea.Height % 2;
+                            m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, 1.0f, 0.0f, bottomMoveY));
                             m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, -1.0f, 0.0f, 0.0f));
-                            m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, 1.0f, 0.0f, -moveX - euroX));
+                            m.Multiply(new Matrix(1.0f, 0.0f, 0.0f, 1.0f, 0.0f, -bottomMoveY - bottomOddY));
                             break;
 
                         default:

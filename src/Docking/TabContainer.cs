@@ -244,14 +244,14 @@ namespace EvroVio.UI.Docking {
 		/// </summary>
 		public ITabCollection GetAllVisibleTabs() {
 			int c = TabCount;
-			List<ITab> _collection = new List<ITab>(c);
+			List<ITab> visibleTabs = new List<ITab>(c);
 			for(int i = 0; i < c; i++) {
 				ITab tab = _Contents[i];
 				if(tab.Visible) {
-					_collection.Add(tab);
+					visibleTabs.Add(tab);
 				}
 			}
-			return new TabCollection(_collection);
+			return new TabCollection(visibleTabs);
 		}
 
 		/// <summary>

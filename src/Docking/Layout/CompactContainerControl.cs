@@ -888,42 +888,42 @@ namespace EvroVio.UI.Docking.Layout
 
                     if (_SplitContainer.Direction == LayoutDirection.Horizontal)
                     {
-                        int lt = brect.Left - dist;
-                        int rt = brect.Right + dist;
-                        int pro = spt.X;
-                        int pr1 = spt.X + _SplitContainer.Margin;
+                        int bandStart = brect.Left - dist;
+                        int bandEnd = brect.Right + dist;
+                        int dividerStart = spt.X;
+                        int dividerEnd = spt.X + _SplitContainer.Margin;
 
                         // A candidate matches when either edge of the dragged divider lies in the
                         // widened band, or when the divider spans the band completely.
-                        if ((pro >= lt && pro <= rt) ||
-                            (pr1 >= lt && pr1 <= rt) || (pro <= lt && pr1 >= rt))
+                        if ((dividerStart >= bandStart && dividerStart <= bandEnd) ||
+                            (dividerEnd >= bandStart && dividerEnd <= bandEnd) || (dividerStart <= bandStart && dividerEnd >= bandEnd))
                         {
                             // The distance is measured between band centre and divider centre,
                             // using integer halving.
-                            int pocx = Math.Abs((lt + ((rt - lt) / 2)) - (pro + ((pr1 - pro) / 2)));
+                            int centreDistance = Math.Abs((bandStart + ((bandEnd - bandStart) / 2)) - (dividerStart + ((dividerEnd - dividerStart) / 2)));
 
-                            if (pocx < mindist)
+                            if (centreDistance < mindist)
                             {
-                                mindist = pocx;
+                                mindist = centreDistance;
                                 nspt.X = brect.X;
                             }
                         }
                     }
                     else if (_SplitContainer.Direction == LayoutDirection.Vertical)
                     {
-                        int lt = brect.Top - dist;
-                        int rt = brect.Bottom + dist;
-                        int pro = spt.Y;
-                        int pr1 = spt.Y + _SplitContainer.Margin;
+                        int bandStart = brect.Top - dist;
+                        int bandEnd = brect.Bottom + dist;
+                        int dividerStart = spt.Y;
+                        int dividerEnd = spt.Y + _SplitContainer.Margin;
 
-                        if ((pro >= lt && pro <= rt) ||
-                            (pr1 >= lt && pr1 <= rt) || (pro <= lt && pr1 >= rt))
+                        if ((dividerStart >= bandStart && dividerStart <= bandEnd) ||
+                            (dividerEnd >= bandStart && dividerEnd <= bandEnd) || (dividerStart <= bandStart && dividerEnd >= bandEnd))
                         {
-                            int pocy = Math.Abs((lt + ((rt - lt) / 2)) - (pro + ((pr1 - pro) / 2)));
+                            int centreDistance = Math.Abs((bandStart + ((bandEnd - bandStart) / 2)) - (dividerStart + ((dividerEnd - dividerStart) / 2)));
 
-                            if (pocy < mindist)
+                            if (centreDistance < mindist)
                             {
-                                mindist = pocy;
+                                mindist = centreDistance;
                                 nspt.Y = brect.Y;
                             }
                         }
