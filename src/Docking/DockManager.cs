@@ -436,7 +436,7 @@ namespace EvroVio.UI.Docking
 			Managers.Add(this);
 			_LinkedForm = linkedForm;
 			_TrackStyle = HotTrackStyle.Default;
-			// The filter watches WM_MOUSEMOVE and message 0x21 and is given this manager as its
+			// The filter watches WM_MOUSEMOVE and WM_MOUSEACTIVATE and is given this manager as its
 			// target; only WM_MOUSEMOVE is acted on in PreFilterMessage, which always returns
 			// false so every message still reaches its window.
 			_MouseFilter = new MessageFilter(new int[] { User32.WM_MOUSEMOVE, User32.WM_MOUSEACTIVATE }, this, true);
